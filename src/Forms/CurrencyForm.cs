@@ -8,7 +8,6 @@ using LORROLIO.Services;
 using LORROLIO.UIControls;
 using LORROLIO.Models;
 using LORROLIO.Util;
-using LORROLIO.Collections;
 using Microsoft.WindowsCE.Forms;
 
 namespace LORROLIO.Forms

@@ -10,9 +10,7 @@ using LORROLIO.UIControls;
 using LORROLIO.UIControls.FluidTemplates;
 using LORROLIO.UIControls.FluidItems;
 using Fluid.Controls;
-using LORROLIO.Resources;
 using LORROLIO.Utils;
-using Font = LORROLIO.Utils.Font;
 
 namespace LORROLIO.Forms
 {

@@ -1,9 +1,6 @@
 using Microsoft.WindowsMobile.PocketOutlook;
-using Microsoft.WindowsMobile.PocketOutlook.MessageInterception;
-using System.Data.SqlServerCe;
 using LORROLIO.Exceptions;
 using System.Windows.Forms;
-using LORROLIO.Api;
 using LORROLIO.Models;
 using LORROLIO.Utils;
 using LORROLIO.Services;

@@ -1,4 +1,3 @@
-using System.Data.SqlServerCe;
 using LORROLIO.Models;
 
 namespace LORROLIO.Storage

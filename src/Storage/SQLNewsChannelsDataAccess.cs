@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using LORROLIO.Models;
 using LORROLIO.Utils;
-using LORROLIO.Data.XmlRpc;
 using LORROLIO.Exceptions;
 
 using LORROLIO;

@@ -2,16 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Reflection;
-using LORROLIO.WebServices;
-using LORROLIO.WebServices.WebserviceInterfaces;
 using System.Windows.Forms;
-using LORROLIO.WebServices.Weather;
-using LORROLIO.WebServices.LORROLIOWeather;
-using LORROLIO.WebServices.Currency;
-using LORROLIO.WebServices.RSSParser.NewsRSSParser;
-using LORROLIO.WebServices.Card;
-using LORROLIO.WebServices.Sound;
-using LORROLIO.WebServices.LORROLIORadio;
 
 using LORROLIO.UIControls;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SqlServerCe;
 using System.Globalization;
 using Microsoft.WindowsCE.Forms;
 using LORROLIO.Storage;
