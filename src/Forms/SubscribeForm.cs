@@ -91,7 +91,7 @@ namespace LORROLIO.Forms
 		{
 			this.Invoke(updateListDelegate);
 
-			Feed[] feeds = NewsChannelService.getInstance().getMyChannels();
+			Feed[] feeds = m_service.getMyChannels();
 			foreach (Feed feed in feeds)
 			{
 				if (object.Equals(feed.getId(), feedId))

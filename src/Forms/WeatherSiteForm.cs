@@ -33,7 +33,7 @@ namespace LORROLIO.Forms
 			InitializeComponent();
 			ReinitializeControls();
 			panel.Top = WorkingArea.Top;
-			this.BackColor = ControlsProperties.getInstance().ListColorBackground;
+			this.BackColor = Color.FromArgb(255, ControlsProperties.getInstance().ListColorBackground);
 
 			m_service = WeatherService.getInstance();
 			m_site = site;

@@ -68,8 +68,8 @@ namespace LORROLIO.Services
             {
                 IComponent curComponent = m_components[m_currentComponentId - 1];
                 IUpdateable currentService = (IUpdateable)curComponent.getService();
-                currentService.cancelUpdate();
                 ((IAsyncService)currentService).AsyncStatusChanged -= new AsyncServiceDelegate(MainMenuService_AsyncStatusChanged);
+                currentService.cancelUpdate();
                 m_asyncsInProgress.Clear();
                 updateStoped();
             }

@@ -591,9 +591,9 @@ namespace LORROLIO.Services
 
                 if (MAX_NEWS < newEntries.Count)
                 {
-                    for (int i = MAX_NEWS - 1; i < newEntries.Count; i++)
+                    for (int i = MAX_NEWS; i < newEntries.Count; i++)
                         NewsChannelStorage.deleteEntry(newEntries[i].m_id);
-                    newEntries.RemoveRange(MAX_NEWS - 1, newEntries.Count - MAX_NEWS);
+                    newEntries.RemoveRange(MAX_NEWS, newEntries.Count - MAX_NEWS);
                 }
 
 

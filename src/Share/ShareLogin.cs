@@ -80,7 +80,7 @@ namespace LORROLIO.Share
 
         private void share_OnCaptcha()
         {
-            FormManager.ShowForm(this, new CaptchaForm(m_share));
+            this.Invoke(new SimpleDelegate(delegate { FormManager.ShowForm(this, new CaptchaForm(m_share)); }));
         }
 
         private void Layout()

@@ -450,7 +450,7 @@ namespace LORROLIO.Share
             StringBuilder request = new StringBuilder().
                                         Append("api_id=").Append(APP_ID).Append("&").
                                         Append("format=" + "XML").Append("&").
-                                        Append("message=" + m_msg).Append("&").
+                                        Append("message=" + Uri.EscapeDataString(m_msg)).Append("&").
                                         Append("method=" + "wall.post").Append("&").
                                         Append("sid=").Append(m_sid).Append("&").
                                         Append("sig=").Append(sig).Append("&").

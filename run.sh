@@ -1,0 +1,21 @@
+#!/bin/sh
+# Starts the program with the stand-ins of stubs/: builds if needed, starts the server stand-in,
+# points the proxy setting at it, and runs the program (under Xvfb at 240x320 when there is no DISPLAY).
+set -e
+cd "$(dirname "$0")"
+ROOT=$(pwd)
+PORT=${STUB_PORT:-8765}
+dotnet build -v q -nologo stubs/Server/StubServer.csproj >/dev/null
+dotnet build -v q -nologo src/LORROLIO.csproj >/dev/null
+mono stubs/Server/bin/Debug/net48/StubServer.exe --port "$PORT" &
+SERVER=$!
+trap 'kill $SERVER 2>/dev/null' EXIT INT TERM
+sleep 1
+export http_proxy="http://127.0.0.1:$PORT" HTTP_PROXY="http://127.0.0.1:$PORT"
+export PATH="$ROOT/stubs/bin:$PATH" MONO_IOMAP=all
+cd src/bin/Debug/net48
+if [ -n "$DISPLAY" ]; then
+    mono LORROLIO.exe "$@"
+else
+    xvfb-run -a -s "-screen 0 240x320x24" mono LORROLIO.exe "$@"
+fi
