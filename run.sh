@@ -17,5 +17,6 @@ cd src/bin/Debug/net48
 if [ -n "$DISPLAY" ]; then
     mono LORROLIO.exe "$@"
 else
-    xvfb-run -a -s "-screen 0 240x320x24" mono LORROLIO.exe "$@"
+    # A window manager gives the forms focus, so that their Activated handlers run.
+    xvfb-run -a -s "-screen 0 240x320x24" sh -c 'matchbox-window-manager -use_titlebar no & exec mono LORROLIO.exe "$@"' sh "$@"
 fi

@@ -199,7 +199,7 @@ namespace LORROLIO.Forms
         /// </summary>
         private void menuChoose_Click(object sender, EventArgs e)
         {
-            if (items.Count > 0)
+            if (items.Count > 0 && m_list.SelectedItemIndex >= 0)
             {
                 // SelectedItemIndex indexes items directly, which holds because items is the list
                 // given to DataSource.

@@ -159,7 +159,7 @@ namespace LORROLIO.Forms
         {
             if (m_entry != null && m_entry.m_link_Alt != null && m_entry.m_link_Alt.Length > 0)
             {
-                System.Diagnostics.Process.Start(m_entry.m_link_Alt,"");
+                System.Diagnostics.Process.Start("xdg-open", "\"" + m_entry.m_link_Alt + "\"");
             }
         }
 

@@ -37,10 +37,25 @@ namespace LORROLIO.Services
                 ExceptionHandler.Handle(this, status.Exception);
         }
 
+        /// <summary>
+        /// Each form is told on its own, so one failing handler (a form already gone) does not keep
+        /// the banner from the others.
+        /// </summary>
         private void RaiseImageDownload()
         {
-            if (OnImageDownload != null)
-                OnImageDownload(this);
+            if (OnImageDownload == null)
+                return;
+            foreach (AdvertisingHandler handler in OnImageDownload.GetInvocationList())
+            {
+                try
+                {
+                    handler(this);
+                }
+                catch (Exception e)
+                {
+                    ExceptionHandler.Handle(this, e);
+                }
+            }
         }
 
         /// <summary>

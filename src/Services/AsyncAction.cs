@@ -84,9 +84,9 @@ namespace LORROLIO.Services
                 m_exception = null;
                 ThreadStart threadStart = new ThreadStart( work );
                 _thread = new Thread( threadStart );
-                _thread.Start( );
 
                 raiseStatusChanged( true, m_exception );
+                _thread.Start( );
             }
         }
 

@@ -586,6 +586,9 @@ namespace LORROLIO.Services
                 //Добавить еще MAX_NEWS - или до полного заполнения в зависимости от того до чего дойдем раньше
                 for (int i = 0; i < currentEntries.Count && newEntries.Count < MAX_NEWS; i++)
                 {
+                    // The request starts an hour back, so a stored entry may come again: it is kept once, with its read mark.
+                    Entry again = newEntries.Find(delegate(Entry n) { return n.m_id == currentEntries[i].m_id; });
+                    if (again != null) again.m_read = currentEntries[i].m_read; else
                     newEntries.Add(currentEntries[i]);
                 }
 

@@ -84,7 +84,7 @@ namespace LORROLIO.UIControls
             if (m_img != null && m_url != null)
             {
                 drawFocus();
-                Process.Start(m_url, "");
+                Process.Start("xdg-open", "\"" + m_url + "\"");
             }
         }
 

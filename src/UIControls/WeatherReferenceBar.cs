@@ -67,7 +67,7 @@ namespace LORROLIO.UIControls
 			// The id goes into the path as given, with no encoding, and is followed by a trailing
 			// slash.
 			string url = "http://m.gismeteo.ru/weather/" + m_siteId + "/";
-			Process.Start(url,"");
+			Process.Start("xdg-open", "\"" + url + "\"");
 		}
 	}
 }

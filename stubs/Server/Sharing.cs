@@ -302,8 +302,7 @@ namespace Stubs.Server
                 VkSession s = m_vk.Find(delegate(VkSession v) { return v.CaptchaSid != null && v.CaptchaSid == Arg(r.Query, "sid"); });
                 if (s == null)
                     return HttpResponseData.Text("", TEXT, 404);
-                HttpResponseData image = new HttpResponseData { ContentType = "image/bmp", Body = DrawDigits(s.CaptchaKey) };
-                return image;
+                return new HttpResponseData { ContentType = "image/bmp", Body = DrawDigits(s.CaptchaKey) };
             }
             if (r.Host == "vkontakte.ru" && r.Path == "/api/login_success.html")
             {

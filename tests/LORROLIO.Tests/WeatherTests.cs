@@ -168,7 +168,7 @@ namespace LORROLIO.Tests
             svc.updateSitesAsync();
             svc.cancelUpdateSites();
             Assert.False(svc.getStatus().isInProcess);
-            SpinWait.SpinUntil(() => ends >= 2, 5000);
+            SpinWait.SpinUntil(() => ends >= 2, 2000);
             svc.AsyncStatusChanged -= onEnd;
 
             svc.deleteSite(moscow.Id);

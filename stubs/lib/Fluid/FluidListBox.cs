@@ -32,7 +32,7 @@ namespace Fluid.Controls
         private int m_itemHeight = 32;
         private int m_selected = -1;
         private int m_scroll;
-        private int m_pressed = -1;
+        private int m_pressed = -1, m_selectedBeforePress = -1;
         private int m_downY, m_downScroll;
         private bool m_dragging;
         private IListTheme m_theme;
@@ -208,6 +208,7 @@ namespace Fluid.Controls
             m_downY = e.Y;
             m_downScroll = m_scroll;
             m_dragging = false;
+            m_selectedBeforePress = m_selected;
             if (m_pressed >= 0)
             {
                 m_selected = m_pressed;
@@ -218,7 +219,12 @@ namespace Fluid.Controls
         internal override void OnMove(PointEventArgs e)
         {
             if (!m_dragging && Math.Abs(e.Y - m_downY) > DragThreshold)
+            {
+                // A drag scrolls; the row it started on is not chosen.
                 m_dragging = true;
+                m_selected = m_selectedBeforePress;
+                Invalidate();
+            }
             if (m_dragging)
                 ScrollTo(m_downScroll - (e.Y - m_downY));
         }

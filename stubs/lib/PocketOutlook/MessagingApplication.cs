@@ -23,6 +23,7 @@ namespace Microsoft.WindowsMobile.PocketOutlook
             text.Dock = DockStyle.Fill;
             text.Text = ("Subject: " + message.Subject + "\n\n" + message.BodyText).Replace("\r\n", "\n").Replace("\n", "\r\n");
             form.Controls.Add(text);
+            form.Shown += delegate { text.Select(0, 0); };
             form.Show();
         }
     }
