@@ -133,30 +133,6 @@ namespace Stubs.Server
             }
         }
 
-        /// <summary>Ids of the user's subscriptions in a category (news, afisha, search), in order.</summary>
-        public List<string> GetSubscriptions(string user, string category)
-        {
-            lock (m_lock)
-            {
-                List<string> ids = new List<string>();
-                User u;
-                if (!m_users.TryGetValue(user, out u))
-                    return ids;
-                if (category == "search")
-                {
-                    foreach (SearchFeed s in u.Searches)
-                        ids.Add(s.Id);
-                }
-                else
-                {
-                    foreach (string id in u.Channels)
-                        if (FindChannel(id).Category == category)
-                            ids.Add(id);
-                }
-                return ids;
-            }
-        }
-
         /// <summary>Publishes a new entry in a channel, updated now. Returns its id.</summary>
         public string AddEntry(string channelId, string title, string content)
         {
