@@ -428,14 +428,12 @@ namespace LORROLIO.Forms
 
         private void addChannelItem_Click(object sender, EventArgs e)
         {
-            // Opened with Show, unlike list taps, which go through FormManager.ShowForm with this
-            // form as owner.
-            new CategorySubscribeForm(m_category).Show();
+            FormManager.ShowForm(this, new CategorySubscribeForm(m_category));
         }
 
         private void addTrackingItem_Click(object sender, EventArgs e)
         {
-            new TrackingForm().Show();
+            FormManager.ShowForm(this, new TrackingForm());
         }
 
         

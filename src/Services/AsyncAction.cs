@@ -101,6 +101,10 @@ namespace LORROLIO.Services
             {
                 ExceptionHandler.Handle( this, ex );
             }
+            catch ( WebException ex ) when ( ex.InnerException is ThreadAbortException )
+            {
+                // Mono wraps an abort during a request in a WebException: a cancel, not a failure.
+            }
             catch ( Exception ex )
             {
                 // Only the message is kept (plus status and response for a WebException), so
