@@ -110,13 +110,13 @@ namespace LORROLIO.Forms
             // weather data.
             if (item.Data == null || !(item.Data is Site))
             {
-                FormManager.ShowForm(this, new WeatherSearchForm());
+                new WeatherSearchForm().ShowDialog();
             }
             else
             {
                 List<Weather> weather = m_service.GetWeatherForSite((Site)item.Data);
                 if(weather != null && weather.Count > 0)
-                    FormManager.ShowForm(null, new WeatherSiteForm((Site)item.Data));
+                    new WeatherSiteForm((Site)item.Data).ShowDialog();
             }
         }
 

@@ -60,6 +60,7 @@ namespace LORROLIO.Forms
 			int weatherBarHeightBig = ControlsProperties.getInstance().WeatherHeightBig;
 			int weatherReferenceHeight = ControlsProperties.getInstance().WeatherHeightReference;
 						
+			AutoScrollPosition = new Point(0, 0);
 			panel.Height = 0;
 			if (weather != null && weather.Count > 0)
 			{

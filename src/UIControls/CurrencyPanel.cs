@@ -56,7 +56,7 @@ namespace LORROLIO.UIControls
             {
                 isDecreased = false;
                 deltaimage.Image = properties.CurrencyUp;
-                deltalabel.ForeColor = Color.FromArgb(0x00AA00);
+                deltalabel.ForeColor = Color.FromArgb(0x00, 0xAA, 0x00);
                 if (Single.IsNaN(delta)) deltalabel.Text = "0";
                 else deltalabel.Text = delta.ToString("F4");
             }
@@ -64,7 +64,7 @@ namespace LORROLIO.UIControls
             {
                 isDecreased = true;
                 deltaimage.Image = properties.CurrencyDown;
-                deltalabel.ForeColor = Color.FromArgb(0xAA0000);
+                deltalabel.ForeColor = Color.FromArgb(0xAA, 0x00, 0x00);
                 if (Single.IsNaN(delta)) deltalabel.Text = "0";
                 else deltalabel.Text = delta.ToString("F4");
             }

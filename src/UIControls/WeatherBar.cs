@@ -27,6 +27,7 @@ namespace LORROLIO.UIControls
         {
             BackColor = ControlsProperties.getInstance().ListColorBackground;
             InitializeComponent();
+            TabStop = false;
             m_isBig = isBig;
             m_weather = weather;
             m_imgs = WeatherUtils.CreateImage(m_weather, isBig ? 0 : 1);

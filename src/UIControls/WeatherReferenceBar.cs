@@ -43,6 +43,7 @@ namespace LORROLIO.UIControls
 		{
 			BackColor = this.BackColor = ControlsProperties.getInstance().ListColorSelectedTop;;			
 			m_siteId = siteId;
+			TabStop = false;
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
