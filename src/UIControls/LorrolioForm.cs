@@ -144,6 +144,8 @@ namespace LORROLIO.UIControls
                 // The banner is downloaded only once a user name is stored. Until then the bar
                 // stays hidden inside the panel.
                 if(!string.IsNullOrEmpty(LORROLIO.Utils.Settings.getSettings().UserName)){
+                    // The download thread Invokes on this form, which needs its window handle.
+                    this.CreateHandle();
                     advService.OnImageDownload += new AdvertisingHandler(AdvertisingService_OnImageDownload);
                     // The handler is attached before the download starts, so a fast completion
                     // cannot be missed.

@@ -296,7 +296,7 @@ namespace Stubs.Server
             if (String.IsNullOrEmpty(name) || String.IsNullOrEmpty(password))
                 return HttpResponseData.Text("user-name and user-password are required", TEXT, 400);
             if (m_users.ContainsKey(name))
-                return HttpResponseData.Text("User " + name + " already exists", TEXT, 409);
+                return HttpResponseData.Text("User " + name + " already exists", TEXT, 403);
             m_users[name] = new User { Name = name, Password = password };
             return HttpResponseData.Text("Registered " + name, TEXT, 200);
         }

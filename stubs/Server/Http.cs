@@ -80,7 +80,6 @@ namespace Stubs.Server
                 case 403: return "Forbidden";
                 case 404: return "Not Found";
                 case 405: return "Method Not Allowed";
-                case 409: return "Conflict";
                 case 500: return "Internal Server Error";
                 case 502: return "Bad Gateway";
                 default: return "Status " + status;

@@ -80,7 +80,7 @@ namespace LORROLIO.Tests
                 Assert.Equal(new[] { "Укажите e-mail и пароль." }, Click(form, "registerMenu_Click", "txtEmail", "empty@example.com", "txtPassword", ""));
                 Assert.Null(m_feeds.GetPassword("empty@example.com"));
 
-                Assert.Single(Click(form, "registerMenu_Click", "txtEmail", ServerFixture.User, "txtPassword", "other"));
+                Assert.StartsWith("Доступ запрещен", Assert.Single(Click(form, "registerMenu_Click", "txtEmail", ServerFixture.User, "txtPassword", "other")));
             }
             Assert.Equal(ServerFixture.Password, m_settings.UserPassword);
             Assert.Equal(ServerFixture.Password, m_feeds.GetPassword(ServerFixture.User));

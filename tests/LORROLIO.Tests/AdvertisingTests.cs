@@ -27,16 +27,20 @@ namespace LORROLIO.Tests
             return bar;
         }
 
-        int BannerRequests()
+        int Requests(string path)
         {
             lock (m_fx.Server.Requests)
-                return m_fx.Server.Requests.Count(r => r.Contains("/advertising/banner"));
+                return m_fx.Server.Requests.Count(r => r.Contains(path));
         }
 
         [Fact]
         public void FormWithUser_ShowsTheServersBanner()
         {
+            // The banner may come before the form is shown: it still reaches the form.
+            int images = Requests("/advertising/image/");
             LorrolioForm form = new LorrolioForm();
+            Wait.Until(() => Requests("/advertising/image/") > images, 10000);
+            Thread.Sleep(300);
             Control bar = ShowBanner(form, 10000);
             AdvertisingService service = AdvertisingService.getInstance();
             Assert.True(bar.Visible);
@@ -48,13 +52,13 @@ namespace LORROLIO.Tests
         [Fact]
         public void NoUserOrNoServer_FormOpensWithoutBannerOrMessage()
         {
-            int before = BannerRequests();
+            int before = Requests("/advertising/banner");
             Settings.getSettings().UserName = null;
             LorrolioForm form = new LorrolioForm();
             Assert.False(ShowBanner(form, 1000).Visible);
             form.Close();
             Settings.getSettings().UserName = ServerFixture.User;
-            Assert.Equal(before, BannerRequests());
+            Assert.Equal(before, Requests("/advertising/banner"));
 
             TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
             closed.Start();
