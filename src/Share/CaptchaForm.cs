@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using LORROLIO.Util;
 using LORROLIO.Exceptions;
+using LORROLIO.Services;
 
 namespace LORROLIO.Share
 {
@@ -30,7 +31,9 @@ namespace LORROLIO.Share
             Bitmap image = m_share.GetCaptcha();
             if (image != null)
             {
-                pbCaptcha.Image = image;
+                // A copy in the default pixel format: on this host a PictureBox draws no 24-bit
+                // image, which is what a decoded captcha is.
+                pbCaptcha.Image = new Bitmap(image);
                 pbCaptcha.Width = image.Width;
                 pbCaptcha.Height = image.Height;
                 pbCaptcha.Left = this.Width / 2 - pbCaptcha.Width / 2;
@@ -49,14 +52,18 @@ namespace LORROLIO.Share
         }
 
         /// <summary>
-        /// The form closes before the key is sent: a share that asks again shows a new CaptchaForm
-        /// on top, and a finished login closes the login form under it.
+        /// The form closes before the key is sent, so a finished login closes the login form under
+        /// it. That form listens for captchas only while active, which it is not yet during the
+        /// send, so a captcha asked again is shown from here, in a new CaptchaForm on top.
         /// </summary>
         private void menuSend_Click(object sender, EventArgs e)
         {
             string key = txtKey.Text;
+            Form owner = Owner;
             FormManager.CloseForm();
 
+            CaptchaHandler askAgain = delegate { FormManager.ShowForm(owner, new CaptchaForm(m_share)); };
+            m_share.OnCaptcha += askAgain;
             try
             {
                 m_share.SendCaptcha(key);
@@ -64,6 +71,10 @@ namespace LORROLIO.Share
             catch (Exception ex)
             {
                 ExceptionHandler.Handle(m_share, ex);
+            }
+            finally
+            {
+                m_share.OnCaptcha -= askAgain;
             }
         }
 

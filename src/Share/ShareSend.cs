@@ -147,6 +147,9 @@ namespace LORROLIO.Share
 
             this.Text = m_share.GetTitle();
 
+            // The window is made before GetMessage starts the short link in the background, so
+            // that the share's events can always be invoked on it.
+            IntPtr handle = this.Handle;
             string msg = m_share.GetMessage();
 
             lblSymbolsCount.Text = msg.Length + " / " + m_share.GetMaxSymbols();
@@ -200,8 +203,9 @@ namespace LORROLIO.Share
         {
             base.OnLoad(e);
 
-            // Opens login on top of this form when the share has no authorization.
-            if (!m_share.isAuthorization()) FormManager.ShowForm(this, new ShareLogin(m_share));
+            // Opens login on top of this form when the share has no authorization, once this form
+            // is shown, so that the login is not left behind it.
+            if (!m_share.isAuthorization()) BeginInvoke(new SimpleDelegate(delegate { FormManager.ShowForm(this, new ShareLogin(m_share)); }));
         }
 
         private void txtPreview_TextChanged(object sender, EventArgs e)
@@ -233,12 +237,12 @@ namespace LORROLIO.Share
                 this.pbImage.Height = 0;
             }
 
-            this.btnSend.Top = this.Height - this.btnSend.Height - offsetX;
-            this.lblSymbols.Top = this.Height - this.btnSend.Height - offsetX * 2 - this.lblSymbols.Height;
-            this.lblSymbolsCount.Top = this.Height - this.btnSend.Height - offsetX * 2 - this.lblSymbols.Height;
+            this.btnSend.Top = this.ClientSize.Height - this.btnSend.Height - offsetX;
+            this.lblSymbols.Top = this.ClientSize.Height - this.btnSend.Height - offsetX * 2 - this.lblSymbols.Height;
+            this.lblSymbolsCount.Top = this.ClientSize.Height - this.btnSend.Height - offsetX * 2 - this.lblSymbols.Height;
 
             this.txtPreview.Top = this.pbImage.Top + this.pbImage.Height + offsetX;
-            this.txtPreview.Height = this.Height -
+            this.txtPreview.Height = this.ClientSize.Height -
                 this.pbImage.Height -
                 this.pbImage.Top -
                 offsetX * 4 - lblSymbols.Height -

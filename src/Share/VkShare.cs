@@ -39,11 +39,13 @@ namespace LORROLIO.Share
 
         public void SendCaptcha(string key)
         {
-            RequestSettings(captcha_sid, key);
-
+            // Cleared before sending, so that a captcha asked again keeps its new values.
+            string sid = captcha_sid;
             captcha_sid = "";
             captcha_img.Dispose();
             captcha_img = null;
+
+            RequestSettings(sid, key);
         }
 
         private string m_user = "";

@@ -156,25 +156,29 @@ namespace Stubs.Server
             return resp;
         }
 
-        /// <summary>mono StubServer.exe [--port N] [--data DIR]</summary>
+        /// <summary>mono StubServer.exe [--port N] [--data DIR] [--ask-captcha]</summary>
         public static int Main(string[] args)
         {
             int port = 8765;
             string dataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+            bool askCaptcha = false;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port" && i + 1 < args.Length)
                     port = Int32.Parse(args[++i]);
                 else if (args[i] == "--data" && i + 1 < args.Length)
                     dataDir = args[++i];
+                else if (args[i] == "--ask-captcha")
+                    askCaptcha = true;
                 else
                 {
-                    Console.Error.WriteLine("usage: mono StubServer.exe [--port N] [--data DIR]");
+                    Console.Error.WriteLine("usage: mono StubServer.exe [--port N] [--data DIR] [--ask-captcha]");
                     return 2;
                 }
             }
             StubServer server = new StubServer(Path.GetFullPath(dataDir));
             server.Echo = Console.Out;
+            server.Sharing.AskCaptcha = askCaptcha;
             server.Start(port);
             Console.WriteLine("Stand-in server on 127.0.0.1:" + server.Port + ", data " + Path.GetFullPath(dataDir));
             Console.Out.Flush();

@@ -138,6 +138,9 @@ namespace LORROLIO.Tests
             share.Login();
             Assert.Equal("captcha", events.Next());
             Assert.True(share.GetCaptcha().Width > share.GetCaptcha().Height);
+            // A wrong key gets a new captcha, whose key is then the one that counts.
+            share.SendCaptcha("0");
+            Assert.Equal("captcha", events.Next());
             share.SendCaptcha(m_sharing.LastCaptchaKey);
             Assert.Equal("login", events.Next());
             Assert.True(new VkShare(NewEntry("", "")).isAuthorization());
