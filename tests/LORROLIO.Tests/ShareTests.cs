@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -37,6 +38,26 @@ namespace LORROLIO.Tests
             entry.m_content = content;
             entry.m_link_Alt = LINK;
             return entry;
+        }
+
+        [Fact]
+        public void EmailComposesTitleContentLinkAndTheProgramsLine()
+        {
+            LORROLIO.Services.ShareDelegate sendViaPhone = (LORROLIO.Services.ShareDelegate)Delegate.CreateDelegate(typeof(LORROLIO.Services.ShareDelegate),
+                typeof(LORROLIO.Forms.EntityForm).GetMethod("sendViaPhone", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic));
+            TextWriter stdout = Console.Out;
+            StringWriter composed = new StringWriter();
+            Console.SetOut(composed);
+            try { Sharer.Create(sendViaPhone, "Электронная почта", NewEntry("Заголовок", "Текст статьи")).Share(); }
+            finally { Console.SetOut(stdout); }
+
+            string mail = composed.ToString();
+            Assert.StartsWith("Subject: Заголовок", mail);
+            Assert.Contains("Текст статьи", mail);
+            Assert.Contains("Ссылка на оригинальную статью " + LINK, mail);
+            Assert.Contains("Это соообщение создано", mail);
+            foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+                if (f.Text.StartsWith("Subject: ")) f.Close();
         }
 
         /// <summary>Records the events of a share in order; Next waits for the next one.</summary>
