@@ -18,7 +18,6 @@ namespace Stubs.Server
     {
         public const string HOST = "s.feeds-portal.example";
         const string BASE = "http://" + HOST;
-        const string XML = "text/xml; charset=utf-8";
         const string TEXT = "text/plain; charset=utf-8";
         const int SEARCH_ID_START = 9001;
 
@@ -231,14 +230,6 @@ namespace Stubs.Server
             return HttpResponseData.Text("Not found: " + req.Path, TEXT, 404);
         }
 
-        static HttpResponseData Xml(byte[] body)
-        {
-            HttpResponseData r = new HttpResponseData();
-            r.ContentType = XML;
-            r.Body = body;
-            return r;
-        }
-
         /// <summary>
         /// Checks the Basic credentials against the stored users; null when they fail. The pair is
         /// taken as UTF-8, or as one byte per character (what Mono's client sends for characters
@@ -363,7 +354,7 @@ namespace Stubs.Server
             if (workspaces.Count == 0)
                 return HttpResponseData.Text("No catalogue for " + category, TEXT, 404);
 
-            return Xml(XmlDoc.Write(w =>
+            return XmlDoc.Reply(XmlDoc.Write(w =>
             {
                 w.WriteStartElement("workspaces");
                 foreach (string ws in workspaces)
@@ -387,7 +378,7 @@ namespace Stubs.Server
         {
             if (category != "search" && category != "news" && category != "afisha")
                 return HttpResponseData.Text("Unknown category " + category, TEXT, 404);
-            return Xml(XmlDoc.Write(w =>
+            return XmlDoc.Reply(XmlDoc.Write(w =>
             {
                 w.WriteStartElement("feed", "http://www.w3.org/2005/Atom");
                 w.WriteElementString("title", "Collections");
@@ -535,14 +526,14 @@ namespace Stubs.Server
             });
             if (entries.Count > max)
                 entries.RemoveRange(max, entries.Count - max);
-            return Xml(AtomFeed(feedId, title, entries));
+            return XmlDoc.Reply(AtomFeed(feedId, title, entries));
         }
 
         HttpResponseData OneEntry(string entryId)
         {
             foreach (FeedEntry e in m_entries)
                 if (e.Id == entryId)
-                    return Xml(AtomFeed(e.FeedId, FindChannel(e.FeedId).Title, new List<FeedEntry> { e }));
+                    return XmlDoc.Reply(AtomFeed(e.FeedId, FindChannel(e.FeedId).Title, new List<FeedEntry> { e }));
             return HttpResponseData.Text("No entry " + entryId, TEXT, 404);
         }
 
@@ -614,7 +605,7 @@ namespace Stubs.Server
                 if (r != null && !found.Contains(r))
                     found.Add(r);
             }
-            return Xml(XmlDoc.Write(w =>
+            return XmlDoc.Reply(XmlDoc.Write(w =>
             {
                 w.WriteStartElement("Rates");
                 foreach (Rate r in found)
@@ -633,7 +624,7 @@ namespace Stubs.Server
 
         HttpResponseData CurrencyList()
         {
-            return Xml(XmlDoc.Write(w =>
+            return XmlDoc.Reply(XmlDoc.Write(w =>
             {
                 w.WriteStartElement("Currencies");
                 foreach (Rate r in m_rates)
@@ -653,7 +644,7 @@ namespace Stubs.Server
             if (m_banners.Count == 0)
                 return HttpResponseData.Text("No banner", TEXT, 404);
             string[] banner = m_banners[m_bannerTurn++ % m_banners.Count];
-            return Xml(XmlDoc.Write(w =>
+            return XmlDoc.Reply(XmlDoc.Write(w =>
             {
                 w.WriteStartElement("Advertising");
                 w.WriteAttributeString("url", banner[0]);
@@ -664,7 +655,7 @@ namespace Stubs.Server
 
         HttpResponseData Version()
         {
-            return Xml(XmlDoc.Write(w =>
+            return XmlDoc.Reply(XmlDoc.Write(w =>
             {
                 w.WriteStartElement("ClientVersion");
                 w.WriteAttributeString("version", ClientVersion);
@@ -715,6 +706,15 @@ namespace Stubs.Server
     /// <summary>Writes an indented UTF-8 XML document.</summary>
     static class XmlDoc
     {
+        /// <summary>A 200 reply carrying an XML document.</summary>
+        public static HttpResponseData Reply(byte[] body)
+        {
+            HttpResponseData r = new HttpResponseData();
+            r.ContentType = "text/xml; charset=utf-8";
+            r.Body = body;
+            return r;
+        }
+
         public static byte[] Write(Action<XmlWriter> body)
         {
             MemoryStream ms = new MemoryStream();

@@ -18,7 +18,6 @@ namespace Stubs.Server
         /// <summary>The host is the client hash label followed by this suffix.</summary>
         public const string HOST_SUFFIX = ".services.gismeteo.ru";
         const string ROOT = "inform-service";
-        const string XML = "text/xml; charset=utf-8";
         const string TEXT = "text/plain; charset=utf-8";
         const string SECRET = "stand-in weather";
 
@@ -87,7 +86,7 @@ namespace Stubs.Server
                 string id;
                 if (!req.Query.TryGetValue("id", out id) || id.Length == 0)
                     return HttpResponseData.Text("id is required", TEXT, 400);
-                return Xml(XmlDoc.Write(w =>
+                return XmlDoc.Reply(XmlDoc.Write(w =>
                 {
                     w.WriteStartElement("response");
                     w.WriteElementString("hash", HashFor(id));
@@ -104,14 +103,6 @@ namespace Stubs.Server
                 return Forecast(req);
             }
             return HttpResponseData.Text("Not found: " + req.Path, TEXT, 404);
-        }
-
-        static HttpResponseData Xml(byte[] body)
-        {
-            HttpResponseData r = new HttpResponseData();
-            r.ContentType = XML;
-            r.Body = body;
-            return r;
         }
 
         // The cities whose Russian or Latin name starts with startsWith, case-insensitive; names
@@ -136,7 +127,7 @@ namespace Stubs.Server
                     c.Latin.StartsWith(prefix, StringComparison.InvariantCultureIgnoreCase))
                     found.Add(c);
             }
-            return Xml(XmlDoc.Write(w =>
+            return XmlDoc.Reply(XmlDoc.Write(w =>
             {
                 w.WriteStartElement("cities");
                 foreach (City c in found)
@@ -202,7 +193,7 @@ namespace Stubs.Server
                 if (d > fact)
                     points.Add(d);
 
-            return Xml(XmlDoc.Write(w =>
+            return XmlDoc.Reply(XmlDoc.Write(w =>
             {
                 w.WriteStartElement("response");
                 w.WriteStartElement("location");
