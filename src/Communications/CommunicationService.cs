@@ -13,7 +13,7 @@ namespace LORROLIO.Communications
 
         private const int REQUEST_TIMEOUT = 15000;
 
-        public static String PROTOCOL = "http://";
+        public static String PROTOCOL = "https://";
         public static String SERVER_NAME = "s.feeds-portal.example";
         public static String METHOD_GET = "GET";
         public static String METHOD_POST = "POST";
@@ -54,6 +54,7 @@ namespace LORROLIO.Communications
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = method;
+            request.Timeout = timeout;
             request.ContentType = contentType;
             request.Accept = contentType;
 
@@ -84,7 +85,6 @@ namespace LORROLIO.Communications
                 Stream stream = null;
                 try
                 {
-                    request.Timeout = timeout;
                     stream = request.GetRequestStream();
                     stream.Write(streamEncoding.GetBytes(requestBody), 0, (int)request.ContentLength);
                 }

@@ -108,8 +108,8 @@ namespace LORROLIO.Communications
                         }                        
                         break;
                     case "content":
-                        result.m_content = reader.ReadString();
                         result.m_contentType = reader.GetAttribute("type");
+                        result.m_content = reader.ReadString();
                         break;
                     case "author":
                         result.m_author = parseAuthor(reader.ReadSubtree());

@@ -28,7 +28,7 @@ namespace LORROLIO.Communications
         public Entry[] feed(string feedId)
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append(CommunicationService.PROTOCOL).Append(CommunicationService.SERVER_NAME).Append(REQUEST_FEED).Append("/").Append(feedId);
+            sb.Append(CommunicationService.PROTOCOL).Append(CommunicationService.SERVER_NAME).Append(REQUEST_FEED).Append(feedId);
             CommunicationService cs = new CommunicationService();
             ISerializer entries = new EntryArraySerializer();
             // Every feed request sends the stored user name and password.

@@ -44,7 +44,7 @@ namespace LORROLIO.Communications
                          REQUEST_REGISTERUSER;
             CommunicationService communicationService = new CommunicationService();
             StringBuilder postData = new StringBuilder("user-name=");
-            postData.Append(user).Append("&user-password=").Append(password);
+            postData.Append(URLUTF8Encoder.Encode(user)).Append("&user-password=").Append(URLUTF8Encoder.Encode(password));
             for (int i = 0; i < 3; i++)
             {
                 try
@@ -58,7 +58,7 @@ namespace LORROLIO.Communications
                 }
                 catch (WebException webEx)
                 {
-                    if (webEx.Status != WebExceptionStatus.Timeout)
+                    if (webEx.Status != WebExceptionStatus.Timeout || i == 2)
                     {
                         throw webEx;
                     }
@@ -200,7 +200,7 @@ namespace LORROLIO.Communications
         {
             String _uri = CommunicationService.PROTOCOL +
                           CommunicationService.SERVER_NAME +
-                          REQUEST_PWD_CHANGE + newPwd;
+                          REQUEST_PWD_CHANGE + Uri.EscapeDataString(newPwd);
             CommunicationService communicationService = new CommunicationService();
 
             object result = communicationService.GETRequest(

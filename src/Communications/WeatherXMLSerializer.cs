@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using LORROLIO.Models;
 using System.Xml;
@@ -58,10 +59,10 @@ namespace LORROLIO.Communications
                     if (subReader2.LocalName == "values")
                     {
                         //Read 'values'
-                        weather.Temperature = Single.Parse(subReader2["t"]);
+                        weather.Temperature = Single.Parse(subReader2["t"], CultureInfo.InvariantCulture);
                         weather.Pressure = Int32.Parse(subReader2["p"]);
                         weather.Humidity = Int32.Parse(subReader2["hum"]);
-                        weather.WindSpeed = Single.Parse(subReader2["ws"]);
+                        weather.WindSpeed = Single.Parse(subReader2["ws"], CultureInfo.InvariantCulture);
                         weather.WindDirection = Int32.Parse(subReader2["wd"]);
                         weather.CloudCover = Int32.Parse(subReader2["cl"]);
                         weather.Falls = Int32.Parse(subReader2["pt"]);

@@ -37,33 +37,33 @@ namespace LORROLIO.Models
 
             while (reader.Read())
             {
-                string name = reader.LocalName;
+                string name = reader.NodeType == XmlNodeType.Element ? reader.LocalName : "";
 
                 if (name == "published")
                 {
                     // DateTime.Parse uses the current culture.
-                    m_published = DateTime.Parse(reader.ReadContentAsString());
+                    m_published = DateTime.Parse(reader.ReadString());
                 }
                 else if (name == "id")
                 {
-                    m_id = reader.ReadContentAsString();
+                    m_id = reader.ReadString();
                 }
                 else if (name == "title")
                 {
-                    m_title = reader.ReadContentAsString();
+                    m_title = reader.ReadString();
                 }
                 else if (name == "content")
                 {
                     // Only the type attribute is taken; m_content keeps its value.
-                    m_contentType = reader.GetAttribute("type");
+                    m_contentType = reader.GetAttribute("type") ?? "";
                 }
                 else if (name == "author")
                 {
                     XmlReader subtree = reader.ReadSubtree();
                     while (subtree.Read())
-                        if (reader.NodeType == XmlNodeType.Element)
+                        if (reader.NodeType == XmlNodeType.Element && reader.LocalName != "author")
                         {
-                            m_author = reader.ReadContentAsString();
+                            m_author = reader.ReadString();
                             break;
                         }
                 }

@@ -151,12 +151,14 @@ namespace LORROLIO.Native
             lineNegotiateAPIVersionResult = NativeTapi.lineNegotiateAPIVersion(appHandle, 0, dwAPILowVersion, dwAPIHighVersion, out apiVersion, out linexExtensionId);
             if (lineNegotiateAPIVersionResult != 0)
             {
+                NativeTapi.lineShutdown(appHandle);
                 return;
             }
             IntPtr lineHandle = IntPtr.Zero;
             lineNegotiateAPIVersionResult = NativeTapi.lineOpen(appHandle, 0, out lineHandle, apiVersion, 0, IntPtr.Zero, 0x02, 0x04, IntPtr.Zero);
             if (lineNegotiateAPIVersionResult != 0)
             {
+                NativeTapi.lineShutdown(appHandle);
                 return;
             }
             // Two-pass read. The first call gets only the 52-byte header with dwTotalSize in its
@@ -183,6 +185,8 @@ namespace LORROLIO.Native
             lineNegotiateAPIVersionResult = NativeTapi.lineGetGeneralInfo(lineHandle, caps);
             if (lineNegotiateAPIVersionResult != 0)
             {
+                NativeTapi.lineClose(lineHandle);
+                NativeTapi.lineShutdown(appHandle);
                 return;
             }
             // Offsets 12/16 are the manufacturer size and offset, both in bytes from the start of

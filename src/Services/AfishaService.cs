@@ -216,6 +216,7 @@ namespace LORROLIO.Services
 				{
 					SubscriptionService.getInstance().unsubscribe( (string)id );
 					AfishaStorage.deleteFeed( (string)id );
+					m_feeds.RemoveAll( delegate( Feed f ) { return f.getId() == (string)id; } );
 					RaiseFeedDeleted( (string)id );
 				}
 

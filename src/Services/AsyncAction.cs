@@ -78,7 +78,7 @@ namespace LORROLIO.Services
         public void start( )
         {
             // A call while a thread is running does nothing, because _thread returns to null only
-            // in finalize.
+            // when the run ends or is cancelled.
             if ( _thread == null )
             {
                 m_exception = null;
@@ -121,8 +121,9 @@ namespace LORROLIO.Services
             finally
             {
                 // Runs on success, failure and abort alike, so the end event comes from the worker
-                // thread.
-                finalize( );
+                // thread, unless cancel took the thread and raised it already.
+                if ( Interlocked.CompareExchange( ref _thread, null, Thread.CurrentThread ) == Thread.CurrentThread )
+                    finalize( );
             }
         }
 
@@ -131,9 +132,10 @@ namespace LORROLIO.Services
         /// </summary>
         public void cancel( )
         {
-            if ( _thread != null )
+            Thread thread = _thread;
+            if ( thread != null && Interlocked.CompareExchange( ref _thread, null, thread ) == thread )
             {
-                _thread.Abort( );
+                thread.Abort( );
                 // After the abort the end event is raised from the caller's thread.
                 cancelFlag = true;
                 finalize( );

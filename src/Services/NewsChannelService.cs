@@ -397,6 +397,7 @@ namespace LORROLIO.Services
             {
                 SubscriptionService.getInstance().unsubscribe((string)id);
                 NewsChannelStorage.deleteFeed((string)id);
+                m_feeds.RemoveAll(delegate(Feed f) { return f.getId() == (string)id; });
                 RaiseFeedDeleted((string)id);
             }
         }

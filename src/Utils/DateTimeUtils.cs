@@ -54,6 +54,8 @@ namespace LORROLIO.Utils
                 builder.Append(days);
                 if (days == 1)
                     builder.Append(" день");
+                else if (days < 5)
+                    builder.Append(" дня");
                 else
                     builder.Append(" дней");
                 builder.Append(" назад");
@@ -66,8 +68,8 @@ namespace LORROLIO.Utils
             {
                 builder.Append(hours);
                 // The last digit picks the Russian form: 1 gives "час", 2 to 4 give "часа", the
-                // rest give "часов". For example, 21 gives "21 час" and 23 gives "23 часа".
-                hours = hours % 10;
+                // rest and 11 to 14 give "часов". For example, 21 gives "21 час" and 23 gives "23 часа".
+                hours = (hours > 10 && hours < 15) ? 5 : hours % 10;
                 if (hours == 1)
                     builder.Append(" час");
                 else if (hours < 5)
@@ -86,8 +88,8 @@ namespace LORROLIO.Utils
             else
             {
                 builder.Append(minutes);
-                // Same last-digit rule as hours: 31 gives "минуту" and 42 gives "минуты".
-                minutes = minutes % 10;
+                // Same last-digit rule as hours: 31 gives "минуту", 42 gives "минуты" and 12 gives "минут".
+                minutes = (minutes > 10 && minutes < 15) ? 5 : minutes % 10;
                 if (minutes == 1)
                     builder.Append(" минуту");
                 else if (minutes < 5)

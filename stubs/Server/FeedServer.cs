@@ -17,7 +17,7 @@ namespace Stubs.Server
     public class FeedServer
     {
         public const string HOST = "s.feeds-portal.example";
-        const string BASE = "http://" + HOST;
+        const string BASE = "https://" + HOST;
         const string TEXT = "text/plain; charset=utf-8";
         const int SEARCH_ID_START = 9001;
 

@@ -1,16 +1,19 @@
-// Stand-in for the servers the program reaches over HTTP: an HTTP proxy on 127.0.0.1 that answers for every host itself.
+// Stand-in for the servers the program reaches over HTTP and HTTPS: an HTTP proxy on 127.0.0.1 that answers for every host itself.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Text;
 using System.Threading;
 
 namespace Stubs.Server
 {
     /// <summary>
-    /// Receives proxy requests (absolute-URI request lines) and plain requests with a Host header,
-    /// and dispatches on the host: the feed server, the weather service, then the sharing services.
+    /// Receives proxy requests (absolute-URI request lines, or CONNECT tunnels for https) and plain
+    /// requests with a Host header, and dispatches on the host: the feed server, the weather service, then the sharing services.
     /// One thread per connection, one request per connection.
     /// </summary>
     public class StubServer
@@ -19,8 +22,9 @@ namespace Stubs.Server
         public FeedServer Feeds;
         public WeatherService Weather;
         public SharingServices Sharing;
+        public TlsCertificates Certificates;
 
-        /// <summary>Every request handled, one line each: "METHOD host path status".</summary>
+        /// <summary>Every request handled, one line each: "METHOD scheme://host/path status".</summary>
         public List<string> Requests = new List<string>();
 
         /// <summary>When set, each request line is also written here (the console for Main).</summary>
@@ -35,6 +39,7 @@ namespace Stubs.Server
             Feeds = new FeedServer(dataDir);
             Weather = new WeatherService(dataDir);
             Sharing = new SharingServices(dataDir);
+            Certificates = new TlsCertificates(AppDomain.CurrentDomain.BaseDirectory);
         }
 
         /// <summary>Version the feed server reports in clientVersion (read from clientversion.txt).</summary>
@@ -103,6 +108,18 @@ namespace Stubs.Server
                 NetworkStream stream = client.GetStream();
                 HttpWire wire = new HttpWire(stream);
                 HttpRequestData req = wire.ReadRequest();
+                string scheme = "http://";
+                if (req != null && req.Method == "CONNECT")
+                {
+                    // A tunnel for https: the request inside it comes over TLS with this host's certificate.
+                    byte[] established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
+                    stream.Write(established, 0, established.Length);
+                    SslStream tls = new SslStream(stream);
+                    tls.AuthenticateAsServer(Certificates.ForHost(req.Host), false, SslProtocols.Tls12, false);
+                    wire = new HttpWire(tls);
+                    req = wire.ReadRequest();
+                    scheme = "https://";
+                }
                 if (req == null)
                     return;
                 HttpResponseData resp;
@@ -115,7 +132,7 @@ namespace Stubs.Server
                     resp = HttpResponseData.Text(e.GetType().Name + ": " + e.Message, "text/plain; charset=utf-8", 500);
                 }
                 wire.WriteResponse(resp, req.Method == "HEAD");
-                Record(req.Method + " " + req.Host + " " + req.Path + " " + resp.Status);
+                Record(req.Method + " " + scheme + req.Host + req.Path + " " + resp.Status);
                 client.Client.Shutdown(SocketShutdown.Send);
             }
             catch (Exception e)

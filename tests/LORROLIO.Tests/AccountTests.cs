@@ -17,11 +17,13 @@ namespace LORROLIO.Tests
     public class AccountTests : IDisposable
     {
         readonly Stubs.Server.FeedServer m_feeds;
+        readonly Stubs.Server.StubServer m_server;
         readonly Settings m_settings = Settings.getSettings();
 
         public AccountTests(ServerFixture fixture)
         {
             m_feeds = fixture.Server.Feeds;
+            m_server = fixture.Server;
         }
 
         public void Dispose()
@@ -65,11 +67,13 @@ namespace LORROLIO.Tests
         public void RegisterCreatesTheAccountAndStoresIt()
         {
             using (RegisterForm form = new RegisterForm())
-                Assert.Empty(Click(form, "registerMenu_Click", "txtEmail", "new@example.com", "txtPassword", "pw1"));
+                Assert.Empty(Click(form, "registerMenu_Click", "txtEmail", "new+1@example.com", "txtPassword", "p&w 1%"));
 
-            Assert.Equal("new@example.com", m_settings.UserName);
-            Assert.Equal("pw1", m_settings.UserPassword);
-            Assert.Equal("pw1", m_feeds.GetPassword("new@example.com"));
+            Assert.Equal("new+1@example.com", m_settings.UserName);
+            Assert.Equal("p&w 1%", m_settings.UserPassword);
+            Assert.Equal("p&w 1%", m_feeds.GetPassword("new+1@example.com"));
+            lock (m_server.Requests)
+                Assert.Contains("POST https://" + Stubs.Server.FeedServer.HOST + "/Subscription/RegisterUser 200", m_server.Requests);
         }
 
         [Fact]
@@ -115,15 +119,37 @@ namespace LORROLIO.Tests
                 using (ChangePasswordForm form = new ChangePasswordForm())
                 {
                     Assert.Equal(new[] { "Пароли не совпадают." }, Click(form, "changeMenu_Click", "txtNewPwd1", "a1", "txtNewPwd2", "a2"));
-                    Assert.Equal(new[] { "Пароль успешно изменен." }, Click(form, "changeMenu_Click", "txtNewPwd1", "changed", "txtNewPwd2", "changed"));
+                    Assert.Equal(new[] { "Пароль успешно изменен." }, Click(form, "changeMenu_Click", "txtNewPwd1", "new/pass?1", "txtNewPwd2", "new/pass?1"));
                 }
-                Assert.Equal("changed", m_settings.UserPassword);
-                Assert.Equal("changed", m_feeds.GetPassword(ServerFixture.User));
+                Assert.Equal("new/pass?1", m_settings.UserPassword);
+                Assert.Equal("new/pass?1", m_feeds.GetPassword(ServerFixture.User));
             }
             finally
             {
                 SubscriptionService.getInstance().pwdChange(ServerFixture.Password);
             }
+        }
+
+        [Fact]
+        public void ARequestGivesUpAfterItsTimeout()
+        {
+            System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            silent.Start();
+            System.Net.IWebProxy proxy = System.Net.WebRequest.DefaultWebProxy;
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("127.0.0.1", ((System.Net.IPEndPoint)silent.LocalEndpoint).Port);
+            DateTime start = DateTime.Now;
+            try
+            {
+                System.Net.WebException e = Assert.Throws<System.Net.WebException>(() => new CommunicationService().GETRequest(
+                    CommunicationService.PROTOCOL + CommunicationService.SERVER_NAME + "/subscription/myfeeds/news", ServerFixture.User, ServerFixture.Password, null, 1000));
+                Assert.Equal(System.Net.WebExceptionStatus.Timeout, e.Status);
+            }
+            finally
+            {
+                System.Net.WebRequest.DefaultWebProxy = proxy;
+                silent.Stop();
+            }
+            Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(10));
         }
     }
 }

@@ -87,11 +87,16 @@ namespace LORROLIO.Tests
         {
             subs.subscribe("101");
             subs.subscribe("104");
-            // Отменить обновление: the action stops and reports that nothing runs.
+            // Отменить обновление: the action stops and reports once that nothing runs.
+            int ends = 0;
+            AsyncServiceDelegate onEnd = (s, st) => { if (s is AsyncAction && !st.isInProcess) Interlocked.Increment(ref ends); };
+            news.AsyncStatusChanged += onEnd;
             news.updateMyChannelsAsync();
             Thread worker = (Thread)Private(Private(news, "UpdateMyChannelsAction"), "_thread");
             news.cancelUpdateMyChannels();
             Assert.True(worker == null || worker.Join(10000));
+            news.AsyncStatusChanged -= onEnd;
+            Assert.Equal(1, ends);
             Assert.False(news.getStatus().isInProcess);
 
             Run(news, news.updateMyChannelsAsync);
@@ -198,6 +203,19 @@ namespace LORROLIO.Tests
             Assert.Empty(news.getMyChannels());
             Assert.Empty(news.getFeedContent("106"));
             Assert.Empty(subs.myFeeds("news"));
+        }
+
+        [Fact]
+        public void ARemovedChannelIsNotSavedBackByTheNextSubscribe()
+        {
+            foreach (string[] c in new[] { new[] { "news", "106", "101" }, new[] { "afisha", "203", "204" } })
+            {
+                IRSSService s = c[0] == "news" ? (IRSSService)news : afisha;
+                Run((IAsyncService)s, () => s.subscribeChannelAsync(c[1], "Удаляемый"));
+                Run((IAsyncService)s, () => s.removeChannelAsync(c[1], "Удаляемый"));
+                Run((IAsyncService)s, () => s.subscribeChannelAsync(c[2], "Новый"));
+                Assert.Equal(new[] { c[2] }, MyIds(s));
+            }
         }
 
         [Fact]
@@ -348,6 +366,16 @@ namespace LORROLIO.Tests
                 new[] { entry.m_feedId, entry.m_id, entry.m_title, entry.m_author, entry.m_link_Self, entry.m_link_Alt, entry.m_content });
             Assert.Equal(new DateTime(2021, 3, 5, 9, 7, 5), entry.m_published);
             Assert.Equal(new DateTime(1800, 1, 1), entry.m_updated);
+            Assert.Equal("html", entry.m_contentType);
+
+            Entry read = new Entry();
+            System.Xml.XmlReader xml = System.Xml.XmlReader.Create(new StringReader("<entry read=\"true\"><id>7</id><title>Новость</title>" +
+                "<published>2021-03-05 09:07:05</published><author><name>Автор</name></author><content>Текст</content></entry>"));
+            xml.MoveToContent();
+            read.readFromXml(xml);
+            Assert.Equal(new[] { "7", "Новость", "Автор", "" }, new[] { read.m_id, read.m_title, read.m_author, read.m_contentType });
+            Assert.Equal(new DateTime(2021, 3, 5, 9, 7, 5), read.m_published);
+            Assert.True(read.equals(read));
         }
     }
 }

@@ -90,7 +90,7 @@ namespace LORROLIO.Tests
         {
             m_fx.Server.ClientVersion = "2.0.31";
             string url = Check(auto.getAppUpdatedForceAsync, 10000);
-            Assert.StartsWith("http://s.feeds-portal.example/download/", url);
+            Assert.StartsWith("https://s.feeds-portal.example/download/", url);
 
             // As MainMenuForm shows it. Opening the file fails here (no opener on PATH): reported.
             string path = CabSerializer.getInstance().getFilePath();

@@ -196,6 +196,7 @@ namespace LORROLIO.Tests
             Assert.Equal(745, w.Pressure);
 
             WeatherStorage.deleteSite("2");
+            Assert.Equal(new[] { "1" }, WeatherStorage.loadSites().Select(s => s.Id));
             Assert.Null(WeatherStorage.loadWeatherPoints("2"));
             WeatherStorage.saveSites(svc.Sites);
         }
@@ -214,6 +215,22 @@ namespace LORROLIO.Tests
             Assert.Equal("Мосальский район", sites[1].Area);
             Assert.Equal("Калужская область", sites[1].Region);
             Assert.Equal(new DateTime(1800, 1, 1), sites[0].Updated);
+        }
+
+        [Fact]
+        public void ForecastReplyWithFractionsIsReadUnderACommaDecimalSetting()
+        {
+            string reply = "<response><location id=\"27612\" name=\"Москва\"><fact valid=\"2024-05-01T14:00:00\" tod=\"2\">" +
+                "<values t=\"-1.5\" p=\"745\" hum=\"60\" ws=\"2.5\" wd=\"4\" cl=\"1\" pt=\"1\" pr=\"1\" /></fact></location></response>";
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+            try
+            {
+                Weather w = ((List<Weather>)new WeatherXMLSerializer().deserialize(
+                    new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(reply)))).Single();
+                Assert.Equal(new[] { -1.5f, 2.5f }, new[] { w.Temperature, w.WindSpeed });
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
     }
 }
