@@ -114,8 +114,9 @@ namespace LORROLIO.UIControls
             float msgHeidh = e.Graphics.MeasureString(m_msg, f).Height;
 
             // The frame is centred vertically: with Height 40 and a 24-pixel frame, its top is at
-            // 8.
-            m_sprite[m_currentSprite].Draw(e.Graphics, new Rectangle(m_spriteLeftOffset, Height/2 - m_spriteHeight/2, m_sprite[m_currentSprite].Width, m_sprite[m_currentSprite].Height));
+            // 8. Without frames only the message is drawn.
+            if (m_sprite != null && m_sprite.Count > 0)
+                m_sprite[m_currentSprite].Draw(e.Graphics, new Rectangle(m_spriteLeftOffset, Height/2 - m_spriteHeight/2, m_sprite[m_currentSprite].Width, m_sprite[m_currentSprite].Height));
             // The message starts after the frame plus both 10-pixel offsets and is centred by its
             // measured height.
             e.Graphics.DrawString(m_msg, Parent.Font, new SolidBrush(Color.Black), m_spriteLeftOffset + m_spriteWidth + m_msgLeftOffset, Height/2 - msgHeidh/2);
