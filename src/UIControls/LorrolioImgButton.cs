@@ -143,9 +143,10 @@ namespace LORROLIO.UIControls
         private void DrawCompositeBackGround(Graphics g, Rectangle rectangle)
         {
             // Tiles step by image width minus the overlap, so image 0 must be wider than
-            // m_collision. Example: control 200 wide, image 27 wide: step 20, 10 tiles at x = 0,
-            // 20 … 180, the last one clipped at the edge.
-            int count = rectangle.Width / (m_images[0].Width - m_collision);
+            // m_collision. The count is rounded up, so the last tile reaches the right edge.
+            // Example: control 200 wide, image 27 wide: step 20, 10 tiles at x = 0, 20 … 180, the
+            // last one clipped at the edge; a control 210 wide gets an 11th tile at x = 200.
+            int count = (rectangle.Width + m_images[0].Width - m_collision - 1) / (m_images[0].Width - m_collision);
             int width = m_images[0].Width;
             int heigth = m_images[0].Height;
             for (int i = 0; i < count; i++)
@@ -203,7 +204,7 @@ namespace LORROLIO.UIControls
 
             // Рисуем картинку из кэша
             if (m_bitmaps[m_imgIndex] != null)
-                e.Graphics.DrawImage(m_bitmaps[m_imgIndex], e.ClipRectangle.X, e.ClipRectangle.Y);
+                e.Graphics.DrawImage(m_bitmaps[m_imgIndex], 0, 0);
 
             Brush mainBrush = new SolidBrush(m_textColor);
             if (m_imgIndex != 0)
