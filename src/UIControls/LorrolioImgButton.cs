@@ -53,10 +53,20 @@ namespace LORROLIO.UIControls
 
         /// <summary>
         /// Cache of background plus icon per image index, built on the first paint of that state at
-        /// the size current then. Text is not cached, so label and text colour changes show without
-        /// clearing it.
+        /// the size current then. Every setter clears it through calculateWH, so a new icon, image or
+        /// size shows on the next paint; text is drawn outside it.
         /// </summary>
         private Bitmap[] m_bitmaps = new Bitmap[3];
+
+        private void clearBitmaps()
+        {
+            for (int i = 0; i < m_bitmaps.Length; i++)
+            {
+                if (m_bitmaps[i] != null)
+                    m_bitmaps[i].Dispose();
+                m_bitmaps[i] = null;
+            }
+        }
 
         // Иконка слева от текста
         private LorrolioImage m_icon = null;
@@ -227,16 +237,19 @@ namespace LORROLIO.UIControls
             {
                 components.Dispose();
             }
+            if (disposing)
+                clearBitmaps();
             base.Dispose(disposing);
         }
 
 		/// <summary>
 		/// Fits the width to icon and label, e.g. spacing 5, icon 24, text 60 wide: 5 + 24 + 5 + 60
 		/// + 5 = 99. Does nothing while the image for the current state is null, and the height
-		/// always follows image 0. Runs from every setter.
+		/// always follows image 0. Runs from every setter, and clears the cached bitmaps.
 		/// </summary>
 		private void calculateWH()
 		{
+			clearBitmaps();
 			int spacing;
             if (ControlsProperties.getInstance().SmallScreen)
                 spacing = 2;

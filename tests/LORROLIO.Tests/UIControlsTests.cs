@@ -46,6 +46,15 @@ namespace LORROLIO.Tests
         }
 
         [Fact]
+        public void ImgButton_IconSetAfterAPaintIsDrawn()
+        {
+            LorrolioImgButton button = new LorrolioImgButton(new LorrolioImage[] { Image(40, 30, 0) }, Image(10, 10, 100), null, false);
+            Paint(button, button.ClientRectangle);
+            button.Icon = Image(10, 10, 200);
+            Assert.Equal(200, Paint(button, button.ClientRectangle).GetPixel(8, 15).B);
+        }
+
+        [Fact]
         public void StatusBar_PaintsWithoutFrames()
         {
             LorrolioStatusBar bar = new LorrolioStatusBar();
