@@ -206,7 +206,7 @@ namespace LORROLIO.UIControls
 
                     // Иконка
                     if (m_icon != null)
-                        m_icon.Draw(g, new Rectangle(spacing, m_images[0].Height / 2 - m_icon.Height / 2, m_icon.Width, m_icon.Width));
+                        m_icon.Draw(g, new Rectangle(spacing, m_images[0].Height / 2 - m_icon.Height / 2, m_icon.Width, m_icon.Height));
                 }
             }
 
@@ -216,14 +216,13 @@ namespace LORROLIO.UIControls
             if (m_bitmaps[m_imgIndex] != null)
                 e.Graphics.DrawImage(m_bitmaps[m_imgIndex], 0, 0);
 
-            Brush mainBrush = new SolidBrush(m_textColor);
-            if (m_imgIndex != 0)
-                mainBrush = new SolidBrush(m_textColorF);
+            Brush mainBrush = new SolidBrush((m_imgIndex != 0) ? m_textColorF : m_textColor);
 
             // Рисуем текст
             if (!String.IsNullOrEmpty(m_label))
                 e.Graphics.DrawString(m_label, font, mainBrush, 
                     spacing + IconPixelWidth + spacing, rect.Height / 2 - textSizeF.Height / 2);
+            mainBrush.Dispose();
         }
 
         protected override void OnGotFocus(EventArgs e)
@@ -262,9 +261,10 @@ namespace LORROLIO.UIControls
                 : m_font;
 
             // Вычисляем размеры текста и иконки
-            SizeF textSizeF = (m_label == null) 
-                ? new SizeF() 
-                : CreateGraphics().MeasureString(m_label, font);
+            SizeF textSizeF = new SizeF();
+            if (m_label != null)
+                using (Graphics g = CreateGraphics())
+                    textSizeF = g.MeasureString(m_label, font);
             int IconPixelWidth = (m_icon != null) ? m_icon.Width : 0;
 			
 			if (m_images[m_imgIndex] != null)
