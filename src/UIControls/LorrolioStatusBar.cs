@@ -76,6 +76,8 @@ namespace LORROLIO.UIControls
             set
             {
                 m_sprite = value;
+                // A new list starts from its first frame.
+                m_currentSprite = 0;
                 if (m_sprite != null && m_sprite.Count > 0)
                 {
                     // The first frame's size is used to lay out all frames.
@@ -100,7 +102,7 @@ namespace LORROLIO.UIControls
         void m_timer_Tick(object sender, EventArgs e)
         {
             //OnTimer
-            if (m_currentSprite < m_sprite.Count - 1)
+            if (m_sprite != null && m_currentSprite < m_sprite.Count - 1)
                 m_currentSprite++;
             else
                 m_currentSprite = 0;
@@ -110,6 +112,7 @@ namespace LORROLIO.UIControls
         protected override void OnPaint(PaintEventArgs e)
         {
             Font f = new Font("Arial", 8, FontStyle.Regular);
+            SolidBrush brush = new SolidBrush(Color.Black);
 
             float msgHeidh = e.Graphics.MeasureString(m_msg, f).Height;
 
@@ -118,8 +121,17 @@ namespace LORROLIO.UIControls
             if (m_sprite != null && m_sprite.Count > 0)
                 m_sprite[m_currentSprite].Draw(e.Graphics, new Rectangle(m_spriteLeftOffset, Height/2 - m_spriteHeight/2, m_sprite[m_currentSprite].Width, m_sprite[m_currentSprite].Height));
             // The message starts after the frame plus both 10-pixel offsets and is centred by its
-            // measured height.
-            e.Graphics.DrawString(m_msg, Parent.Font, new SolidBrush(Color.Black), m_spriteLeftOffset + m_spriteWidth + m_msgLeftOffset, Height/2 - msgHeidh/2);
+            // height measured in the font it is drawn with.
+            e.Graphics.DrawString(m_msg, f, brush, m_spriteLeftOffset + m_spriteWidth + m_msgLeftOffset, Height/2 - msgHeidh/2);
+            brush.Dispose();
+            f.Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                m_timer.Dispose();
+            base.Dispose(disposing);
         }
     }
 }
