@@ -58,7 +58,6 @@ namespace LORROLIO.Tests
         public void StatusBar_PaintsWithoutFrames()
         {
             LorrolioStatusBar bar = new LorrolioStatusBar();
-            new Form().Controls.Add(bar);
             Paint(bar, bar.ClientRectangle);
             bar.Sprite = null;
             Paint(bar, bar.ClientRectangle);
