@@ -90,10 +90,13 @@ namespace LORROLIO.UIControls
             e.Graphics.DrawString(temperature, ControlsProperties.getInstance().FontMain, blackBrush, Width - sizeTemperature.Width, Height / 2 - sizeTemperature.Height / 2);
 
             e.Graphics.DrawString(prepareDate(), ControlsProperties.getInstance().FontMain, blackBrush, m_imgs[0].Width + m_imgOffsetLeft + m_imgOffsetRight, Height / 2 - sizeTemperature.Height / 2);
+            blackBrush.Dispose();
 
              //drawbounds
-            e.Graphics.DrawLine(new Pen(ControlsProperties.getInstance().ListColorBorderTop), e.ClipRectangle.X, e.ClipRectangle.Y, e.ClipRectangle.X + e.ClipRectangle.Width, e.ClipRectangle.Y);
-            e.Graphics.DrawLine(new Pen(ControlsProperties.getInstance().ListColorBorderBottom), e.ClipRectangle.X, e.ClipRectangle.Y + e.ClipRectangle.Height - 1, e.ClipRectangle.X + e.ClipRectangle.Width, e.ClipRectangle.Y + e.ClipRectangle.Height - 1);
+            using (Pen pen = new Pen(ControlsProperties.getInstance().ListColorBorderTop))
+                e.Graphics.DrawLine(pen, 0, 0, Width, 0);
+            using (Pen pen = new Pen(ControlsProperties.getInstance().ListColorBorderBottom))
+                e.Graphics.DrawLine(pen, 0, Height - 1, Width, Height - 1);
         }
 
         private void paintBig(PaintEventArgs e)
@@ -145,7 +148,10 @@ namespace LORROLIO.UIControls
             e.Graphics.DrawString(date, defaultFont, brush, (int)(Width / 2 - sizeDate.Width / 2), (int)sizeSiteTitle.Height + 5);
 
             //drawbounds
-            e.Graphics.DrawLine(new Pen(ControlsProperties.getInstance().ListColorBorderBottom), e.ClipRectangle.X, e.ClipRectangle.Y + e.ClipRectangle.Height - 1, e.ClipRectangle.X + e.ClipRectangle.Width, e.ClipRectangle.Y + e.ClipRectangle.Height - 1);
+            using (Pen pen = new Pen(ControlsProperties.getInstance().ListColorBorderBottom))
+                e.Graphics.DrawLine(pen, 0, Height - 1, Width, Height - 1);
+            brush.Dispose();
+            bigFont.Dispose();
         }
 
         protected override void Dispose(bool disposing)

@@ -57,8 +57,10 @@ namespace LORROLIO.UIControls
 			// Centres the caption in the control. For example, width 142 and a text width of 100
 			// give x = 71 - 50 = 21.
 			e.Graphics.DrawString(text,font,brush,Width/2 - size.Width/2,Height/2 - size.Height/2);
+			brush.Dispose();
 
-			e.Graphics.DrawLine(new Pen(ControlsProperties.getInstance().ListColorBorderBottom),e.ClipRectangle.X,e.ClipRectangle.Y + e.ClipRectangle.Height - 1,e.ClipRectangle.X + e.ClipRectangle.Width,e.ClipRectangle.Y + e.ClipRectangle.Height - 1);
+			using (Pen pen = new Pen(ControlsProperties.getInstance().ListColorBorderBottom))
+				e.Graphics.DrawLine(pen,0,Height - 1,Width,Height - 1);
 		}
 
 		protected override void OnClick(EventArgs e)
