@@ -38,6 +38,7 @@ namespace LORROLIO.UIControls
                 g.FillRectangle(brush, 1, Height - 2, Width - 2, 2);
                 g.FillRectangle(brush, Width - 2, 1, 2, Height - 2);
                 g.FillRectangle(brush, 1, 0, Width - 2, 2);
+                brush.Dispose();
                 g.Dispose();
             }
         }
@@ -70,8 +71,6 @@ namespace LORROLIO.UIControls
             if (m_img != null)
             {
                 e.Graphics.DrawImage(m_img, 0, 0);
-
-                e.Graphics.Dispose();
             }
         }
 

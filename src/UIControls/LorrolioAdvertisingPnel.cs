@@ -23,11 +23,11 @@ namespace LORROLIO.UIControls
             base.OnPaintBackground(e);
 
             // Fills the top half dark grey and the bottom half black.
-            e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(0x323232)),
-                0, 0, Width, Height/2);
+            using (SolidBrush brush = new SolidBrush(Color.FromArgb(0x323232)))
+                e.Graphics.FillRectangle(brush, 0, 0, Width, Height/2);
 
-            e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(0, 0, 0)),
-                0, Height/2, Width, Height / 2);
+            using (SolidBrush brush = new SolidBrush(Color.FromArgb(0, 0, 0)))
+                e.Graphics.FillRectangle(brush, 0, Height/2, Width, Height / 2);
 		}
     }
 }

@@ -31,6 +31,7 @@ namespace LORROLIO.UIControls
             ImageAttributes attr = new ImageAttributes();
             attr.SetColorKey(m_img.GetPixel(0, 0), m_img.GetPixel(0, 0));
             graph.DrawImage(m_img, dstRect, 0, 0, m_img.Width, m_img.Height, GraphicsUnit.Pixel, attr);
+            attr.Dispose();
         }
 
         public int Width
