@@ -122,8 +122,8 @@ namespace LORROLIO.UIControls.FluidTemplates
                     size = m_graphics.MeasureString(m_item.LabelSub2, m_labelSub1.Font);
 
                     // Sub1 stops 5 pixels before Sub2 starts.
-                    m_labelSub1.Width = l - 5;
                     int paddingLeft = m_imgWidth + m_imgLeftOffset + m_imgRightOffset;
+                    m_labelSub1.Width = l - 5 - paddingLeft;
                     m_labelSub1.Left = paddingLeft;
 
                     m_labelSub1.Text = m_item.LabelSub1;
