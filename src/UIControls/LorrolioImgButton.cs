@@ -53,10 +53,20 @@ namespace LORROLIO.UIControls
 
         /// <summary>
         /// Cache of background plus icon per image index, built on the first paint of that state at
-        /// the size current then. Text is not cached, so label and text colour changes show without
-        /// clearing it.
+        /// the size current then. Every setter clears it through calculateWH, so a new icon, image or
+        /// size shows on the next paint; text is drawn outside it.
         /// </summary>
         private Bitmap[] m_bitmaps = new Bitmap[3];
+
+        private void clearBitmaps()
+        {
+            for (int i = 0; i < m_bitmaps.Length; i++)
+            {
+                if (m_bitmaps[i] != null)
+                    m_bitmaps[i].Dispose();
+                m_bitmaps[i] = null;
+            }
+        }
 
         // Иконка слева от текста
         private LorrolioImage m_icon = null;
@@ -143,9 +153,10 @@ namespace LORROLIO.UIControls
         private void DrawCompositeBackGround(Graphics g, Rectangle rectangle)
         {
             // Tiles step by image width minus the overlap, so image 0 must be wider than
-            // m_collision. Example: control 200 wide, image 27 wide: step 20, 10 tiles at x = 0,
-            // 20 … 180, the last one clipped at the edge.
-            int count = rectangle.Width / (m_images[0].Width - m_collision);
+            // m_collision. The count is rounded up, so the last tile reaches the right edge.
+            // Example: control 200 wide, image 27 wide: step 20, 10 tiles at x = 0, 20 … 180, the
+            // last one clipped at the edge; a control 210 wide gets an 11th tile at x = 200.
+            int count = (rectangle.Width + m_images[0].Width - m_collision - 1) / (m_images[0].Width - m_collision);
             int width = m_images[0].Width;
             int heigth = m_images[0].Height;
             for (int i = 0; i < count; i++)
@@ -195,7 +206,7 @@ namespace LORROLIO.UIControls
 
                     // Иконка
                     if (m_icon != null)
-                        m_icon.Draw(g, new Rectangle(spacing, m_images[0].Height / 2 - m_icon.Height / 2, m_icon.Width, m_icon.Width));
+                        m_icon.Draw(g, new Rectangle(spacing, m_images[0].Height / 2 - m_icon.Height / 2, m_icon.Width, m_icon.Height));
                 }
             }
 
@@ -203,16 +214,15 @@ namespace LORROLIO.UIControls
 
             // Рисуем картинку из кэша
             if (m_bitmaps[m_imgIndex] != null)
-                e.Graphics.DrawImage(m_bitmaps[m_imgIndex], e.ClipRectangle.X, e.ClipRectangle.Y);
+                e.Graphics.DrawImage(m_bitmaps[m_imgIndex], 0, 0);
 
-            Brush mainBrush = new SolidBrush(m_textColor);
-            if (m_imgIndex != 0)
-                mainBrush = new SolidBrush(m_textColorF);
+            Brush mainBrush = new SolidBrush((m_imgIndex != 0) ? m_textColorF : m_textColor);
 
             // Рисуем текст
             if (!String.IsNullOrEmpty(m_label))
                 e.Graphics.DrawString(m_label, font, mainBrush, 
                     spacing + IconPixelWidth + spacing, rect.Height / 2 - textSizeF.Height / 2);
+            mainBrush.Dispose();
         }
 
         protected override void OnGotFocus(EventArgs e)
@@ -226,16 +236,19 @@ namespace LORROLIO.UIControls
             {
                 components.Dispose();
             }
+            if (disposing)
+                clearBitmaps();
             base.Dispose(disposing);
         }
 
 		/// <summary>
 		/// Fits the width to icon and label, e.g. spacing 5, icon 24, text 60 wide: 5 + 24 + 5 + 60
 		/// + 5 = 99. Does nothing while the image for the current state is null, and the height
-		/// always follows image 0. Runs from every setter.
+		/// always follows image 0. Runs from every setter, and clears the cached bitmaps.
 		/// </summary>
 		private void calculateWH()
 		{
+			clearBitmaps();
 			int spacing;
             if (ControlsProperties.getInstance().SmallScreen)
                 spacing = 2;
@@ -248,9 +261,10 @@ namespace LORROLIO.UIControls
                 : m_font;
 
             // Вычисляем размеры текста и иконки
-            SizeF textSizeF = (m_label == null) 
-                ? new SizeF() 
-                : CreateGraphics().MeasureString(m_label, font);
+            SizeF textSizeF = new SizeF();
+            if (m_label != null)
+                using (Graphics g = CreateGraphics())
+                    textSizeF = g.MeasureString(m_label, font);
             int IconPixelWidth = (m_icon != null) ? m_icon.Width : 0;
 			
 			if (m_images[m_imgIndex] != null)
