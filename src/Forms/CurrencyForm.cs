@@ -179,12 +179,13 @@ namespace LORROLIO.Forms
 			char currentSymbol;
 			string currNumbers = "";
 			
-			// This keeps only digits and the first character of the culture's currency decimal
-			// separator, so pasted letters, spaces or group separators are dropped.
+			// This keeps only digits and the first occurrence of the first character of the
+			// culture's currency decimal separator, so pasted letters, spaces, group separators or
+			// a second separator are dropped.
 			for( int i = 0; i < firstValueBox.Text.Length; i++ )
 			{
 				currentSymbol = firstValueBox.Text[i];
-				if( Char.IsDigit(currentSymbol) || currentSymbol == currencySeparator[0] )
+				if( Char.IsDigit(currentSymbol) || (currentSymbol == currencySeparator[0] && currNumbers.IndexOf(currentSymbol) == -1) )
 					currNumbers += currentSymbol.ToString();
 			}
 			firstValueBox.Text = currNumbers;
@@ -223,7 +224,7 @@ namespace LORROLIO.Forms
 			for( int i = 0; i < secondValueBox.Text.Length; i++ )
 			{
 				currentSymbol = secondValueBox.Text[i];
-				if( Char.IsDigit(currentSymbol) || currentSymbol == currencySeparator[0] )
+				if( Char.IsDigit(currentSymbol) || (currentSymbol == currencySeparator[0] && currNumbers.IndexOf(currentSymbol) == -1) )
 					currNumbers += currentSymbol.ToString();
 			}
 			secondValueBox.Text = currNumbers;
@@ -259,7 +260,7 @@ namespace LORROLIO.Forms
 			for( int i = 0; i < thirdValueBox.Text.Length; i++ )
 			{
 				currentSymbol = thirdValueBox.Text[i];
-				if( Char.IsDigit(currentSymbol) || currentSymbol == currencySeparator[0] )
+				if( Char.IsDigit(currentSymbol) || (currentSymbol == currencySeparator[0] && currNumbers.IndexOf(currentSymbol) == -1) )
 					currNumbers += currentSymbol.ToString();
 			}
 			thirdValueBox.Text = currNumbers;
@@ -287,8 +288,9 @@ namespace LORROLIO.Forms
 
 		private void recalculate(TextBox field, decimal value, float rate)
 		{				
-			// A zero-over-zero cross rate gives NaN, and the target box then shows 0.
-			if (Single.IsNaN(rate)) 
+			// A zero-over-zero cross rate gives NaN, and a target rate of zero an infinite one; the
+			// target box then shows 0.
+			if (Single.IsNaN(rate) || Single.IsInfinity(rate)) 
 				field.Text = "0";
 			else 
 			{

@@ -94,6 +94,20 @@ namespace LORROLIO.Tests
             Ui.Call(form, "enterCur2", second, separator);
             Assert.True(separator.Handled);
             Assert.Equal(135m.ToString(), first.Text);
+            // A pasted second separator is dropped.
+            string sep = System.Globalization.NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator;
+            second.Text = "1" + sep + "5" + sep + "0";
+            Assert.Equal("1" + sep + "50", second.Text);
+            Assert.Equal(135m.ToString(), first.Text);
+            form.Close();
+
+            // A rate not loaded yet (zero) gives 0, not an infinite cross rate.
+            CurrencyStorage.saveCurrencyRates(new[] {
+                Rate("RUR", 1, 1, DateTime.Today), Rate("USD", 0, 1, DateTime.Today), Rate("JPY", 60, 100, DateTime.Today) });
+            form = new CurrencyForm();
+            form.Show();
+            Ui.Field<TextBox>(form, "firstValueBox").Text = "100";
+            Assert.Equal("0", Ui.Field<TextBox>(form, "secondValueBox").Text);
             form.Close();
         }
 
