@@ -118,13 +118,16 @@ namespace LORROLIO.Forms
 
         /// <summary>
         /// Lists every currency except the one being replaced. RUR is added at the top by hand
-        /// unless it is the current symbol. Items are appended to the existing list.
+        /// unless it is the current symbol. The list is emptied first, so a repeated update does
+        /// not list a currency twice.
         /// </summary>
         private void showCurrencies()
         {           
             Currency[] curs = curService.getCurrencyList();
 
             if (curs == null) return;
+
+            items.Clear();
 
             if (!m_currecySymbol.Equals("RUR"))
             {

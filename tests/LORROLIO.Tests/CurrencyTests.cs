@@ -124,6 +124,10 @@ namespace LORROLIO.Tests
             List<ChannelItem> items = Ui.Field<List<ChannelItem>>(selection, "items");
             Assert.Equal("RUR", items[0].Data);
             Assert.DoesNotContain(items, i => (string)i.Data == "USD");
+            // The list arriving again (it may come while the form is made) is not added twice.
+            int count = items.Count;
+            Ui.Call(svc, "RaiseCurrencyListUpdated");
+            Assert.Equal(count, items.Count);
 
             ChannelItem pick = items.First(i => (string)i.Data != "RUR" && (string)i.Data != "EUR");
             Ui.Run(svc, () => Ui.Call(selection, "list_Click", null, new ListBoxItemEventArgs(pick, items.IndexOf(pick))),
