@@ -259,6 +259,7 @@ namespace LORROLIO.Share
             txtPreview.TextChanged -= txtPreview_TextChanged;
             m_share.MessageSent -= InvokeClose;
             m_share.OnShortReference -= InvokeUpdateText;
+            m_share.OnSendError -= InvokeSendError;
             
             base.OnClosing(e);
         }

@@ -462,7 +462,10 @@ namespace LORROLIO.Share
             String result = ReadStream(response.GetResponseStream());
             response.Close();
 
-            if (MessageSent != null)
+            // The API answers a refused post (e.g. an expired session) with an error element.
+            if (result.IndexOf("<error>") != -1)
+                RaiseOnSendError();
+            else if (MessageSent != null)
                 MessageSent(this);
         }
 

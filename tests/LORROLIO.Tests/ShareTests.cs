@@ -147,12 +147,24 @@ namespace LORROLIO.Tests
         }
 
         [Fact]
-        public void VkLogsInThroughCaptchaAndPostsToTheWall()
+        public void VkReportsARefusedPostThenLogsInThroughCaptchaAndPosts()
         {
             m_sharing.AskCaptcha = true;
             string content = "Ставка 7.5% & прогноз +1";
-            VkShare share = new VkShare(NewEntry("", content));
+            // A stored session the server no longer knows: the post is refused, and a send form
+            // closed before the refusal does not stop its report.
+            foreach (string name in new[] { "vk_mid", "vk_sid", "vk_secret" })
+                LORROLIO.Storage.SQLSettingsDataAccess.getInstance().setObject("", name, "1");
+            Entry entry = NewEntry("", content);
+            entry.m_link_Alt = null;
+            VkShare share = new VkShare(entry);
+            ShareSend form = new ShareSend(share);
+            form.Show();
+            form.Close();
             Events events = new Events(share);
+            share.Send();
+            Assert.Equal("sendError", events.Next());
+
             share.SetUserName(SharingServices.Login);
             share.SetPassword(SharingServices.Password);
 
