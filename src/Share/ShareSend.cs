@@ -195,8 +195,9 @@ namespace LORROLIO.Share
         }
         private void m_share_SendError()
         {
-            // Reattaches the send handler that btnSend_Click removed, so the user can retry.
+            // Reattaches the send handlers that btnSend_Click removed, so the user can retry.
             this.btnSend.Click += new EventHandler(btnSend_Click);
+            this.menuSend.Click += new EventHandler(btnSend_Click);
         }
 
         protected override void OnLoad(EventArgs e)
@@ -273,6 +274,7 @@ namespace LORROLIO.Share
         {
             //no more sending messages, while it is
             btnSend.Click -= btnSend_Click;
+            menuSend.Click -= btnSend_Click;
 
             try
             {
