@@ -151,6 +151,11 @@ namespace LORROLIO.Share
             SaveSession();
 
             WebResponse response = Request("http://vkontakte.ru/login.php?app=" + APP_ID + "&layout=popup&type=browser&settings=8192", null, null, "GET");
+            if (response == null)
+            {
+                RaiseOnLoginError();
+                return;
+            }
 
             String page = ReadStream(response.GetResponseStream());
             response.Close();
@@ -201,6 +206,11 @@ namespace LORROLIO.Share
                                 Append("&").Append("app_hash=").Append(ReadFormValue(page, "app_hash"));
 
                 response = Request("http://vkontakte.ru/login.php", request.ToString(), cookies.ToString(), "POST");
+                if (response == null)
+                {
+                    RaiseOnLoginError();
+                    return;
+                }
 
                 page = ReadStream(response.GetResponseStream());
                 response.Close();
@@ -222,6 +232,11 @@ namespace LORROLIO.Share
                                               Append("remixsid=").Append(m_remixsid).Append(";");
 
                 response = Request("http://login.vk.com/?vk=", null, cookies.ToString(), "GET");
+                if (response == null)
+                {
+                    RaiseOnLoginError();
+                    return;
+                }
 
                 page = ReadStream(response.GetResponseStream());
                 response.Close();
@@ -229,6 +244,11 @@ namespace LORROLIO.Share
                 s = ReadFormValue(page, "s");
               
                 response = Request("http://vkontakte.ru/login.php?op=slogin", "s=" + s, null, "POST");
+                if (response == null)
+                {
+                    RaiseOnLoginError();
+                    return;
+                }
 
                 header = response.Headers;
                 response.Close();
@@ -392,6 +412,11 @@ namespace LORROLIO.Share
 
                 using (WebResponse response = Request(captcha_imgsrc, null, "remixsed=" + m_remixsid + ";", "GET"))
                 {
+                    if (response == null)
+                    {
+                        RaiseOnLoginError();
+                        throw new Exception("Приложение не смогло получить права на публикацию сообщения на вашей стене.");
+                    }
                     captcha_img = new Bitmap(response.GetResponseStream());
                     return true;
                 }
@@ -459,6 +484,11 @@ namespace LORROLIO.Share
                                         Append("v=3.0");
 
             WebResponse response = Request("http://api.vkontakte.ru/api.php", request.ToString(), null, "POST");
+            if (response == null)
+            {
+                RaiseOnSendError();
+                return;
+            }
             String result = ReadStream(response.GetResponseStream());
             response.Close();
 
