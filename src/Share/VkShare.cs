@@ -169,8 +169,8 @@ namespace LORROLIO.Share
                                               Append("al_test=").Append(m_al_test).Append("&").
                                               Append("captcha_key=").Append("&").
                                               Append("captcha_sid=").Append("&").
-                                              Append("email=" + GetUserName()).Append("&").
-                                              Append("pass=" + GetPassword()).Append("&").
+                                              Append("email=" + Uri.EscapeDataString(GetUserName())).Append("&").
+                                              Append("pass=" + Uri.EscapeDataString(GetPassword())).Append("&").
                                               Append("permanent=1");
 
             StringBuilder cookies = new StringBuilder("remixmid=;").
