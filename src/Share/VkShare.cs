@@ -276,7 +276,7 @@ namespace LORROLIO.Share
         private string ReadCookie(string header, string cookieName)
         {
             Regex r = new Regex("(\\A|[^\\w])" + cookieName + "=(?<value>.*?);", RegexOptions.ExplicitCapture);
-            Match m = r.Match(header);
+            Match m = r.Match(header ?? "");
             return m.Groups["value"].Value;
         }
 
@@ -410,13 +410,15 @@ namespace LORROLIO.Share
             {
                 string captcha_imgsrc = "http://api.vk.com/captcha.php?s=1&sid=" + captcha_sid;
 
-                using (WebResponse response = Request(captcha_imgsrc, null, "remixsed=" + m_remixsid + ";", "GET"))
+                using (WebResponse response = Request(captcha_imgsrc, null, "remixsid=" + m_remixsid + ";", "GET"))
                 {
                     if (response == null)
                     {
                         RaiseOnLoginError();
                         throw new Exception("Приложение не смогло получить права на публикацию сообщения на вашей стене.");
                     }
+                    if (captcha_img != null)
+                        captcha_img.Dispose();
                     captcha_img = new Bitmap(response.GetResponseStream());
                     return true;
                 }
@@ -431,6 +433,8 @@ namespace LORROLIO.Share
         {
             StringBuilder sb = new StringBuilder();
             byte[] data = new byte[512];
+            char[] chars = new char[Encoding.UTF8.GetMaxCharCount(data.Length)];
+            Decoder decoder = Encoding.UTF8.GetDecoder();
             int read = 1;
 
             while (read > 0)
@@ -439,10 +443,7 @@ namespace LORROLIO.Share
 
                 if (read > 0)
                 {
-                    for (int i = 0; i < read; i++)
-                    {
-                        sb.Append((char)data[i]);
-                    }
+                    sb.Append(chars, 0, decoder.GetChars(data, 0, read, chars, 0));
                 }
             }
 
