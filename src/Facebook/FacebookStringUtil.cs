@@ -60,8 +60,8 @@ namespace LORROLIO.Facebook
                 return "";
         }
         /// <summary>
-        /// Copies from just after key up to the next double quote. The key must therefore end right
-        /// where the value starts.
+        /// Copies from just after key up to the next double quote, or to the end of the text when
+        /// none follows. The key must therefore end right where the value starts.
         /// </summary>
         public static string getValue1(string key, string result)
         {
@@ -71,7 +71,7 @@ namespace LORROLIO.Facebook
 
             StringBuilder sb = new StringBuilder();
 
-            for (int i = start + key.Length; ;i++)
+            for (int i = start + key.Length; i < result.Length; i++)
             {
                 char c = result[i];
                 if (c != '"') sb.Append(c);

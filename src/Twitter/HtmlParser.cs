@@ -36,8 +36,9 @@ namespace Twitter
 
             bool start = false;
 
-            // Copies the characters between the first pair of double quotes after "value=".
-            for (int i = end; ; i++)
+            // Copies the characters between the first pair of double quotes after "value=", up to
+            // the end of the page when the second one is missing.
+            for (int i = end; i < s.Length; i++)
             {
                 if (s[i] == '"' && !start)
                 {
