@@ -120,7 +120,7 @@ namespace LORROLIO.Forms
             if (!m_entry.m_published.Equals(nullDate))
             {
                 DateTime pub = m_entry.m_published;
-                String strDate = String.Format("<P>Опубликовано {0}.{1}.{2} {3}:{4}</P>", pub.Day, pub.Month, pub.Year, pub.Hour, pub.Minute);
+                String strDate = String.Format("<P>Опубликовано {0}.{1}.{2} {3}:{4:00}</P>", pub.Day, pub.Month, pub.Year, pub.Hour, pub.Minute);
                 browser.DocumentText = "<B>" + m_entry.m_title + strDate + "</B><BR/>" + m_entry.m_content + strAuthor;
             }
             else

@@ -200,7 +200,7 @@ namespace LORROLIO.Forms
             base.OnActivated(e);
             // OnActivated fires again when the dialog closes. The non-null field keeps
             // registration from showing twice.
-            if (LORROLIO.Utils.Settings.getSettings().UserName == null && m_registerDialog == null)
+            if (string.IsNullOrEmpty(LORROLIO.Utils.Settings.getSettings().UserName) && m_registerDialog == null)
             {
                 m_registerDialog = new RegisterForm();
                 m_registerDialog.ShowDialog();

@@ -65,7 +65,12 @@ namespace LORROLIO.Forms
 			if (weather != null && weather.Count > 0)
 			{
 				WeatherBar wBar = null;
+				// The old bars are disposed, not only removed, so that their windows are freed.
+				Control[] old = new Control[panel.Controls.Count];
+				panel.Controls.CopyTo(old, 0);
 				panel.Controls.Clear();
+				foreach (Control c in old)
+					c.Dispose();
 				
 				Weather nearestWeather = WeatherUtils.getNearestWeather(weather);
 				
