@@ -151,6 +151,11 @@ namespace LORROLIO.Share
             SaveSession();
 
             WebResponse response = Request("http://vkontakte.ru/login.php?app=" + APP_ID + "&layout=popup&type=browser&settings=8192", null, null, "GET");
+            if (response == null)
+            {
+                RaiseOnLoginError();
+                return;
+            }
 
             String page = ReadStream(response.GetResponseStream());
             response.Close();
@@ -164,8 +169,8 @@ namespace LORROLIO.Share
                                               Append("al_test=").Append(m_al_test).Append("&").
                                               Append("captcha_key=").Append("&").
                                               Append("captcha_sid=").Append("&").
-                                              Append("email=" + GetUserName()).Append("&").
-                                              Append("pass=" + GetPassword()).Append("&").
+                                              Append("email=" + Uri.EscapeDataString(GetUserName())).Append("&").
+                                              Append("pass=" + Uri.EscapeDataString(GetPassword())).Append("&").
                                               Append("permanent=1");
 
             StringBuilder cookies = new StringBuilder("remixmid=;").
@@ -201,6 +206,11 @@ namespace LORROLIO.Share
                                 Append("&").Append("app_hash=").Append(ReadFormValue(page, "app_hash"));
 
                 response = Request("http://vkontakte.ru/login.php", request.ToString(), cookies.ToString(), "POST");
+                if (response == null)
+                {
+                    RaiseOnLoginError();
+                    return;
+                }
 
                 page = ReadStream(response.GetResponseStream());
                 response.Close();
@@ -222,6 +232,11 @@ namespace LORROLIO.Share
                                               Append("remixsid=").Append(m_remixsid).Append(";");
 
                 response = Request("http://login.vk.com/?vk=", null, cookies.ToString(), "GET");
+                if (response == null)
+                {
+                    RaiseOnLoginError();
+                    return;
+                }
 
                 page = ReadStream(response.GetResponseStream());
                 response.Close();
@@ -229,6 +244,11 @@ namespace LORROLIO.Share
                 s = ReadFormValue(page, "s");
               
                 response = Request("http://vkontakte.ru/login.php?op=slogin", "s=" + s, null, "POST");
+                if (response == null)
+                {
+                    RaiseOnLoginError();
+                    return;
+                }
 
                 header = response.Headers;
                 response.Close();
@@ -256,7 +276,7 @@ namespace LORROLIO.Share
         private string ReadCookie(string header, string cookieName)
         {
             Regex r = new Regex("(\\A|[^\\w])" + cookieName + "=(?<value>.*?);", RegexOptions.ExplicitCapture);
-            Match m = r.Match(header);
+            Match m = r.Match(header ?? "");
             return m.Groups["value"].Value;
         }
 
@@ -390,8 +410,15 @@ namespace LORROLIO.Share
             {
                 string captcha_imgsrc = "http://api.vk.com/captcha.php?s=1&sid=" + captcha_sid;
 
-                using (WebResponse response = Request(captcha_imgsrc, null, "remixsed=" + m_remixsid + ";", "GET"))
+                using (WebResponse response = Request(captcha_imgsrc, null, "remixsid=" + m_remixsid + ";", "GET"))
                 {
+                    if (response == null)
+                    {
+                        RaiseOnLoginError();
+                        throw new Exception("Приложение не смогло получить права на публикацию сообщения на вашей стене.");
+                    }
+                    if (captcha_img != null)
+                        captcha_img.Dispose();
                     captcha_img = new Bitmap(response.GetResponseStream());
                     return true;
                 }
@@ -406,6 +433,8 @@ namespace LORROLIO.Share
         {
             StringBuilder sb = new StringBuilder();
             byte[] data = new byte[512];
+            char[] chars = new char[Encoding.UTF8.GetMaxCharCount(data.Length)];
+            Decoder decoder = Encoding.UTF8.GetDecoder();
             int read = 1;
 
             while (read > 0)
@@ -414,10 +443,7 @@ namespace LORROLIO.Share
 
                 if (read > 0)
                 {
-                    for (int i = 0; i < read; i++)
-                    {
-                        sb.Append((char)data[i]);
-                    }
+                    sb.Append(chars, 0, decoder.GetChars(data, 0, read, chars, 0));
                 }
             }
 
@@ -459,10 +485,18 @@ namespace LORROLIO.Share
                                         Append("v=3.0");
 
             WebResponse response = Request("http://api.vkontakte.ru/api.php", request.ToString(), null, "POST");
+            if (response == null)
+            {
+                RaiseOnSendError();
+                return;
+            }
             String result = ReadStream(response.GetResponseStream());
             response.Close();
 
-            if (MessageSent != null)
+            // The API answers a refused post (e.g. an expired session) with an error element.
+            if (result.IndexOf("<error>") != -1)
+                RaiseOnSendError();
+            else if (MessageSent != null)
                 MessageSent(this);
         }
 

@@ -94,6 +94,20 @@ namespace LORROLIO.Tests
             Ui.Call(form, "enterCur2", second, separator);
             Assert.True(separator.Handled);
             Assert.Equal(135m.ToString(), first.Text);
+            // A pasted second separator is dropped.
+            string sep = System.Globalization.NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator;
+            second.Text = "1" + sep + "5" + sep + "0";
+            Assert.Equal("1" + sep + "50", second.Text);
+            Assert.Equal(135m.ToString(), first.Text);
+            form.Close();
+
+            // A rate not loaded yet (zero) gives 0, not an infinite cross rate.
+            CurrencyStorage.saveCurrencyRates(new[] {
+                Rate("RUR", 1, 1, DateTime.Today), Rate("USD", 0, 1, DateTime.Today), Rate("JPY", 60, 100, DateTime.Today) });
+            form = new CurrencyForm();
+            form.Show();
+            Ui.Field<TextBox>(form, "firstValueBox").Text = "100";
+            Assert.Equal("0", Ui.Field<TextBox>(form, "secondValueBox").Text);
             form.Close();
         }
 
@@ -110,6 +124,10 @@ namespace LORROLIO.Tests
             List<ChannelItem> items = Ui.Field<List<ChannelItem>>(selection, "items");
             Assert.Equal("RUR", items[0].Data);
             Assert.DoesNotContain(items, i => (string)i.Data == "USD");
+            // The list arriving again (it may come while the form is made) is not added twice.
+            int count = items.Count;
+            Ui.Call(svc, "RaiseCurrencyListUpdated");
+            Assert.Equal(count, items.Count);
 
             ChannelItem pick = items.First(i => (string)i.Data != "RUR" && (string)i.Data != "EUR");
             Ui.Run(svc, () => Ui.Call(selection, "list_Click", null, new ListBoxItemEventArgs(pick, items.IndexOf(pick))),
