@@ -179,7 +179,7 @@ namespace LORROLIO.Share
                                               Append("remixemail=;").
                                               Append("remixpass=;");
 
-            response = Request("http://login.vk.com/", request.ToString(), cookies.ToString(), "POST");
+            response = Request("https://login.vk.com/", request.ToString(), cookies.ToString(), "POST");
 
             if (response != null && ((HttpWebResponse)response).StatusCode == HttpStatusCode.OK)
             {

@@ -317,7 +317,7 @@ namespace Stubs.Server
 
         HttpResponseData VkLoginPage(string app, string error)
         {
-            return HttpResponseData.Text("<html><body>" + error + "<form method=\"post\" action=\"http://login.vk.com/\">\n" +
+            return HttpResponseData.Text("<html><body>" + error + "<form method=\"post\" action=\"https://login.vk.com/\">\n" +
                 Hidden("act", "login") + Hidden("app", app) + Hidden("app_hash", AppHash(app)) + Hidden("al_test", m_random.Next(1, 100).ToString()) +
                 Hidden("captcha_sid", "") + Hidden("captcha_key", "") +
                 "<input type=\"text\" name=\"email\" value=\"\" />\n<input type=\"password\" name=\"pass\" value=\"\" />\n</form></body></html>", HTML, 200);

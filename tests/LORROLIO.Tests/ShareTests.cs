@@ -24,9 +24,11 @@ namespace LORROLIO.Tests
     {
         const string LINK = "http://news.example/2024/article-1";
         readonly SharingServices m_sharing;
+        readonly StubServer m_server;
 
         public ShareTests(ServerFixture fixture)
         {
+            m_server = fixture.Server;
             m_sharing = fixture.Server.Sharing;
             m_sharing.AskCaptcha = false;
         }
@@ -176,6 +178,8 @@ namespace LORROLIO.Tests
             Assert.Equal("captcha", events.Next());
             share.SendCaptcha(m_sharing.LastCaptchaKey);
             Assert.Equal("login", events.Next());
+            lock (m_server.Requests)
+                Assert.Contains("POST https://login.vk.com/ 200", m_server.Requests);
             Assert.True(new VkShare(NewEntry("", "")).isAuthorization());
 
             share.Send();
