@@ -187,7 +187,7 @@ namespace LORROLIO.Storage
                     cmd.Parameters.Add(new SqlCeParameter("@Title", feed.getTitle()));
                     cmd.Parameters.Add(new SqlCeParameter("@Updated", feed.getUpdated()));
                     
-                    int temp = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                 }
             }
         }
@@ -231,7 +231,7 @@ namespace LORROLIO.Storage
                     cmd.Parameters.Add(new SqlCeParameter("@Updated", entry.m_updated));
                     cmd.Parameters.Add(new SqlCeParameter("@Read", entry.m_read));
 
-                    int temp = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                 }
             }
         }

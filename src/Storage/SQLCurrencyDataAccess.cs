@@ -74,7 +74,7 @@ namespace LORROLIO.Storage
                     cmd.Parameters.Add(new SqlCeParameter("@Date", Rates[i].date));
                     cmd.Parameters.Add(new SqlCeParameter("@Lastupdate", Rates[i].lastUpdate));
 
-                    int r = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                 }
             }
         }

@@ -199,19 +199,19 @@ namespace LORROLIO.Storage
                 connection.Open();
 
                 SqlCeCommand cmd = new SqlCeCommand("DELETE FROM feeds", connection);
-                int nonQuery = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
 
                 // Probes for is_search and adds the column when the probe fails, so that the
                 // four-value INSERT matches the table.
                 try
                 {
                     cmd = new SqlCeCommand("SELECT is_search FROM feeds", connection);
-                    nonQuery = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                 }
                 catch (Exception)
                 {
                     SqlCeCommand alterCommand = new SqlCeCommand("ALTER TABLE [feeds] ADD [is_search] BIT", connection);
-                    nonQuery = alterCommand.ExecuteNonQuery();
+                    alterCommand.ExecuteNonQuery();
                 }
 
 
@@ -227,10 +227,9 @@ namespace LORROLIO.Storage
                     cmd.Parameters.Add(new SqlCeParameter("@Title", feed.getTitle()));
                     cmd.Parameters.Add(new SqlCeParameter("@Updated", feed.getUpdated()));
                     // The flag is stored as 1 or 0 in the BIT column.
-                    int tmp = feed.getIsSearch() ? 1 : 0;
-                    cmd.Parameters.Add(new SqlCeParameter("@IsSearch", tmp));
+                    cmd.Parameters.Add(new SqlCeParameter("@IsSearch", feed.getIsSearch() ? 1 : 0));
 
-                    int non = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                 }
             }
         }
@@ -251,7 +250,7 @@ namespace LORROLIO.Storage
                 {
                     cmd = new SqlCeCommand("DELETE FROM entries WHERE feedId=@FeedId", connection);                    
                     cmd.Parameters.Add(new SqlCeParameter("@FeedId", entries[0].m_feedId));
-                    int nonQuery = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                 }
 
                 foreach (Entry entry in entries)
@@ -263,20 +262,20 @@ namespace LORROLIO.Storage
                     cmd.Parameters.Add(new SqlCeParameter("@Title", entry.m_title));
                     cmd.Parameters.Add(new SqlCeParameter("@ContentType", getParam(entry.m_contentType)));                    
                     SqlCeParameter param = new SqlCeParameter("@Content", SqlDbType.NText, CONTENT_MAX_LENGTH);
-                    string s = "...";
-                    string str;
+                    string ellipsis = "...";
+                    string content;
                     // Example: 70000 characters are cut to 59997 and "..." is appended, giving
                     // exactly 60000.
                     if (entry.m_content.Length > CONTENT_MAX_LENGTH)                        
                     {
-                        str = entry.m_content.Substring(0,CONTENT_MAX_LENGTH-s.Length);
-                        str += s;
+                        content = entry.m_content.Substring(0,CONTENT_MAX_LENGTH-ellipsis.Length);
+                        content += ellipsis;
                     }
                     else
                     { 
-                        str = entry.m_content;
+                        content = entry.m_content;
                     }
-                    param.Value = str;
+                    param.Value = content;
                     cmd.Parameters.Add(param);                                        
                     cmd.Parameters.Add(new SqlCeParameter("@LinkSelf", entry.m_link_Self));
                     cmd.Parameters.Add(new SqlCeParameter("@LinkAlt", entry.m_link_Alt));
@@ -285,7 +284,7 @@ namespace LORROLIO.Storage
                     cmd.Parameters.Add(new SqlCeParameter("@Updated", entry.m_updated));
                     cmd.Parameters.Add(new SqlCeParameter("@Read", entry.m_read));
 
-                    int non = cmd.ExecuteNonQuery();                        
+                    cmd.ExecuteNonQuery();                        
                 }
             }
         }
