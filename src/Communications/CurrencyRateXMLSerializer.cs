@@ -63,8 +63,7 @@ namespace LORROLIO.Communications
             XmlReader subreader = reader.ReadSubtree();
             while (subreader.Read())
             {
-                String val = subreader.LocalName;
-                switch (val)
+                switch (subreader.LocalName)
                 {
                     case ("Symbol"):
                         rate.symbol = reader.ReadString();

@@ -27,7 +27,7 @@ namespace LORROLIO.Communications
         {
             SortedList sl = new SortedList();
 
-            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url); ;
+            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
 

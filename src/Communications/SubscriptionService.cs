@@ -93,7 +93,7 @@ namespace LORROLIO.Communications
             CommunicationService communicationService = new CommunicationService();
             CollectionArrayXMLSerializer collectionSerializer = new CollectionArrayXMLSerializer();
             object result;
-            result = (Collection[])communicationService.GETRequest(
+            result = communicationService.GETRequest(
                 _uri, Settings.getSettings().UserName, Settings.getSettings().UserPassword, collectionSerializer);
 
             if ( result is Collection[] ) {
@@ -104,7 +104,7 @@ namespace LORROLIO.Communications
             }
         }
 
-        public Workspace[] feeds2(string category)
+        public Workspace[] workspaces(string category)
         {
             String _uri = CommunicationService.PROTOCOL +
                           CommunicationService.SERVER_NAME +
@@ -112,7 +112,7 @@ namespace LORROLIO.Communications
             CommunicationService communicationService = new CommunicationService();
             WorkspaceArrayXMLSerializer workspaceSerializer = new WorkspaceArrayXMLSerializer();
             object result;
-            result = (Workspace[])communicationService.GETRequest(
+            result = communicationService.GETRequest(
                 _uri, Settings.getSettings().UserName, Settings.getSettings().UserPassword, workspaceSerializer);
 
             if (result is Workspace[])

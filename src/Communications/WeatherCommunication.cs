@@ -73,7 +73,7 @@ namespace LORROLIO.Communications
             CommunicationService cs = new CommunicationService();
             ISerializer weatherXMLSerializer = new WeatherXMLSerializer();
 
-            object list = (List<Weather>)cs.GETRequest(sb.ToString(), null, null, weatherXMLSerializer);
+            object list = cs.GETRequest(sb.ToString(), null, null, weatherXMLSerializer);
             if (list is List<Weather>) return (List<Weather>)list;
 
             return null;

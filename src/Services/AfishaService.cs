@@ -449,7 +449,7 @@ namespace LORROLIO.Services
 				{ 
 					try
 					{
-						m_workspaces = SubscriptionService.getInstance().feeds2( (string)async.state[ 0 ] );
+						m_workspaces = SubscriptionService.getInstance().workspaces( (string)async.state[ 0 ] );
 					}
 					catch( System.Net.WebException e ) { ExceptionHandler.Handle( this, e ) ; }
 				}

@@ -780,7 +780,7 @@ namespace LORROLIO.Services
             // Only a string category is used, and the result replaces m_workspaces even when null.
             if (async.state[0] is string)
             {
-                m_workspaces = SubscriptionService.getInstance().feeds2((string)async.state[0]);
+                m_workspaces = SubscriptionService.getInstance().workspaces((string)async.state[0]);
                 RaiseSubscribableUpdated();
             }
         }
