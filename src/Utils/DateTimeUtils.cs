@@ -115,10 +115,9 @@ namespace LORROLIO.Utils
         /// day numbers are compared. At 00:30 the shifted now is still the previous date, so that
         /// date shows as "Сегодня".
         /// </summary>
-        public static string getRelativeDay(DateTime dateTime)
+        public static string getRelativeDay(DateTime date)
         {
             DateTime now = DateTime.Now.AddHours(-1);
-            DateTime date = dateTime;
 
             if ((now.Month != date.Month) || (now.Year != date.Year))
                 return "";
@@ -139,9 +138,8 @@ namespace LORROLIO.Utils
         /// <summary>
         /// Day number plus the month name in genitive, for example "5 марта" for March 5.
         /// </summary>
-        public static string getDayMonth(DateTime dateTime)
+        public static string getDayMonth(DateTime date)
         {
-            DateTime date = dateTime;
             StringBuilder builder = new StringBuilder(date.Day.ToString());
             switch (date.Month)
             {
@@ -176,9 +174,8 @@ namespace LORROLIO.Utils
         /// <summary>
         /// Two-letter Russian weekday abbreviations.
         /// </summary>
-        public static string getDayOfWeek(DateTime dateTime)
+        public static string getDayOfWeek(DateTime date)
         {
-            DateTime date = dateTime;
             switch (date.DayOfWeek)
             {
                 case DayOfWeek.Monday:
