@@ -299,7 +299,7 @@ namespace LORROLIO.Services
 				List<Entry> entries = null;
 				try
 				{
-					entries = new List<Entry>( FeedService.getInstance().top( ((Feed) async.state[0]).getId(), count ) ) ;
+					entries = new List<Entry>( FeedService.getInstance().top( feed.getId(), count ) ) ;
 				}
 				catch ( System.Net.WebException e ) { ExceptionHandler.Handle( this, e ); }
 

@@ -561,7 +561,7 @@ namespace LORROLIO.Services
                 DateTime splashDate = new DateTime(1800, 1, 1);
                 if (feed.getUpdated().Equals(splashDate))
                 {
-                    newEntries = new List<Entry>(FeedService.getInstance().top(((Feed)async.state[0]).getId(), MAX_NEWS));
+                    newEntries = new List<Entry>(FeedService.getInstance().top(feed.getId(), MAX_NEWS));
                 }
                 else
                 {
