@@ -80,7 +80,7 @@ namespace LORROLIO.Share
             GetShortRefererAction = new AsyncAction(GetShortReferer);
 
             if (entry.m_content.Length > GetMaxSymbols())
-                m_msg = entry.m_content.Substring(0, 255);
+                m_msg = entry.m_content.Substring(0, GetMaxSymbols());
             else
                 m_msg = entry.m_content;
 
