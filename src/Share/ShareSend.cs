@@ -222,7 +222,7 @@ namespace LORROLIO.Share
         {
             Bitmap image = m_share.GetImage();
 
-            int offsetX = 10;
+            int offsetY = 10;
 
             if (image != null)
             {
@@ -238,15 +238,15 @@ namespace LORROLIO.Share
                 this.pbImage.Height = 0;
             }
 
-            this.btnSend.Top = this.ClientSize.Height - this.btnSend.Height - offsetX;
-            this.lblSymbols.Top = this.ClientSize.Height - this.btnSend.Height - offsetX * 2 - this.lblSymbols.Height;
-            this.lblSymbolsCount.Top = this.ClientSize.Height - this.btnSend.Height - offsetX * 2 - this.lblSymbols.Height;
+            this.btnSend.Top = this.ClientSize.Height - this.btnSend.Height - offsetY;
+            this.lblSymbols.Top = this.ClientSize.Height - this.btnSend.Height - offsetY * 2 - this.lblSymbols.Height;
+            this.lblSymbolsCount.Top = this.ClientSize.Height - this.btnSend.Height - offsetY * 2 - this.lblSymbols.Height;
 
-            this.txtPreview.Top = this.pbImage.Top + this.pbImage.Height + offsetX;
+            this.txtPreview.Top = this.pbImage.Top + this.pbImage.Height + offsetY;
             this.txtPreview.Height = this.ClientSize.Height -
                 this.pbImage.Height -
                 this.pbImage.Top -
-                offsetX * 4 - lblSymbols.Height -
+                offsetY * 4 - lblSymbols.Height -
                 btnSend.Height;
         }
 
