@@ -23,7 +23,7 @@ namespace LORROLIO.Forms
         private LorrolioImage m_icon = null;
 
         public CategorySubscribeForm(string category)
-            : base(1)
+            : base(NO_ADVERTISING)
         {
             InitializeComponent();
             ReinitializeControls();

@@ -60,7 +60,7 @@ namespace LORROLIO.Forms
         /// <param name="currencySymbol"></param>
         /// <param name="position"></param>
         public CurrencySelectionForm(string currencySymbol, int position)
-            : base(1)
+            : base(NO_ADVERTISING)
         {
             InitializeComponent();
 

@@ -14,7 +14,7 @@ namespace LORROLIO.Forms
         bool menuClickFlag = false;
 
         public OptionsForm()
-            : base(1)
+            : base(NO_ADVERTISING)
         {
             InitializeComponent();
             maxNews.Font = properties.FontMain; maxChannel.Font = properties.FontMain; autoUpdateApp.Font = properties.FontMain;

@@ -30,7 +30,7 @@ namespace LORROLIO.Forms
 		private IRSSService m_service = null;
 		private System.ComponentModel.IContainer components = null;
 
-		public SubscribeForm(string category, Workspace workspace) : base(1L)
+		public SubscribeForm(string category, Workspace workspace) : base(NO_ADVERTISING)
 		{
 			m_category = category;
 			InitializeComponent();

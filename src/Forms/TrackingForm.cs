@@ -19,7 +19,7 @@ namespace LORROLIO.Forms
         LORROLIO.Services.SimpleDelegate restoreDelegate = null;
 
         public TrackingForm()
-            : base(1)
+            : base(NO_ADVERTISING)
         {
             InitializeComponent();
             closeDelegate = new SimpleDelegate(close);
