@@ -133,7 +133,7 @@ namespace LORROLIO.Forms
                     Weather weatherNow = WeatherUtils.getNearestWeather(weather);
                     // float.MinValue marks "no temperature"; the "add" row uses the same marker.
                     float temperature = float.MinValue;
-                    images = WeatherUtils.CreateImage(weatherNow, 1);
+                    images = WeatherUtils.CreateImage(weatherNow, WeatherUtils.WEATHER_SMALL);
                     if (weatherNow != null) temperature = weatherNow.Temperature;
                     items.Add(new WeatherItem(images.ToArray(), s.Name, DateTimeUtils.getUpdated(s.Updated), temperature, s));
                 }
