@@ -144,10 +144,10 @@ namespace LORROLIO.Forms
 
         private void btnPrevious_Click(object sender, EventArgs e)
         {
-            Models.Entry nextEntry = m_service.getPreviousEntry(m_entry);
-            if (nextEntry != null)
+            Models.Entry previousEntry = m_service.getPreviousEntry(m_entry);
+            if (previousEntry != null)
             {
-                m_entry = nextEntry;
+                m_entry = previousEntry;
                 if (!m_entry.m_read)
                     m_service.setEntriesRead(m_entry, null, true);
 
