@@ -84,14 +84,14 @@ namespace LORROLIO.UIControls.FluidTemplates
         {
             if (value is ChannelGroupItem)
             {
-                ChannelGroupItem m_item = (ChannelGroupItem)value;
+                ChannelGroupItem item = (ChannelGroupItem)value;
 
-                m_icon.Icon = m_item.Icon;
-                m_data = m_item.Data;
+                m_icon.Icon = item.Icon;
+                m_data = item.Data;
 
                 // Colors are set in both branches so a rebound template keeps no color from the
                 // previous item.
-                if (m_item.useAltColors)
+                if (item.useAltColors)
                 {
                     m_label.ForeColor = Color.Gray;
                     m_labelSub1.ForeColor = Color.Gray;
@@ -104,29 +104,29 @@ namespace LORROLIO.UIControls.FluidTemplates
                     m_labelSub2.ForeColor = Color.Black;
                 }
 
-                m_label.Text = m_item.Title;
+                m_label.Text = item.Title;
 
                 //there are news or weather items
-                if (m_item.LabelSub1 != "" || m_item.LabelSub2 != "")
+                if (item.LabelSub1 != "" || item.LabelSub2 != "")
                 {
 
                     m_label.Top = 0;
-                    SizeF size = m_graphics.MeasureString(m_item.LabelSub2, m_labelSub2.Font);
+                    SizeF size = m_graphics.MeasureString(item.LabelSub2, m_labelSub2.Font);
                     // Sub2 ends at the screen edge. With a screen 240 wide and text 40 wide, left
                     // is 190 and width is 50.
                     int l = (int)(Screen.PrimaryScreen.Bounds.Width - size.Width) - 10;
-                    m_labelSub2.Text = m_item.LabelSub2;
+                    m_labelSub2.Text = item.LabelSub2;
                     m_labelSub2.Left = l;
                     m_labelSub2.Width = (int)size.Width + 10;
 
-                    size = m_graphics.MeasureString(m_item.LabelSub2, m_labelSub1.Font);
+                    size = m_graphics.MeasureString(item.LabelSub2, m_labelSub1.Font);
 
                     // Sub1 stops 5 pixels before Sub2 starts.
                     int paddingLeft = m_imgWidth + m_imgLeftOffset + m_imgRightOffset;
                     m_labelSub1.Width = l - 5 - paddingLeft;
                     m_labelSub1.Left = paddingLeft;
 
-                    m_labelSub1.Text = m_item.LabelSub1;
+                    m_labelSub1.Text = item.LabelSub1;
                 }
                 //there are only sites
                 else
