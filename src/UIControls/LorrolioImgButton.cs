@@ -10,10 +10,6 @@ namespace LORROLIO.UIControls
     /// </summary>
     public class LorrolioImgButton : UserControl
     {
-        /// <summary>
-        /// Index 0 is the normal state and sets the control size; index 1 is drawn while pressed.
-        /// All images are taken to share the size of image 0.
-        /// </summary>
         private System.ComponentModel.IContainer components = null;
 
         private Color m_textColor = Color.White;
@@ -32,6 +28,10 @@ namespace LORROLIO.UIControls
 
 
         // Картинки
+        /// <summary>
+        /// Index 0 is the normal state and sets the control size; index 1 is drawn while pressed.
+        /// All images are taken to share the size of image 0.
+        /// </summary>
         private LorrolioImage[] m_images = new LorrolioImage[3];
         public LorrolioImage[] Images
         {
