@@ -30,7 +30,7 @@ namespace LORROLIO.UIControls
             TabStop = false;
             m_isBig = isBig;
             m_weather = weather;
-            m_imgs = WeatherUtils.CreateImage(m_weather, isBig ? 0 : 1);
+            m_imgs = WeatherUtils.CreateImage(m_weather, isBig ? WeatherUtils.WEATHER_BIG : WeatherUtils.WEATHER_SMALL);
             switch (m_weather.WindDirection)
             {
                 case 0:
