@@ -82,6 +82,9 @@ namespace Stubs.Server
                 }
                 catch (SocketException)
                 {
+                    // Mono can interrupt a blocking accept; only a stop ends the loop.
+                    if (m_running)
+                        continue;
                     break;
                 }
                 catch (ObjectDisposedException)
