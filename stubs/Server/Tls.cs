@@ -19,7 +19,7 @@ namespace Stubs.Server
     {
         readonly RSA m_caKey;
         readonly string m_caName;
-        readonly RSA m_hostKey = new RSACryptoServiceProvider(2048);
+        readonly RSA m_hostKey = HostKey();
         readonly Dictionary<string, X509Certificate2> m_hosts = new Dictionary<string, X509Certificate2>();
 
         public TlsCertificates(string dir)
@@ -48,6 +48,21 @@ namespace Stubs.Server
             if (sync.ExitCode != 0)
                 throw new IOException("cert-sync could not trust " + pem);
             Pkcs12(raw, m_caKey).SaveToFile(p12);
+        }
+
+        /// <summary>
+        /// A key for the hosts' certificates. Mono's native TLS fails the handshake with a private key
+        /// whose parts begin with a zero byte, so such a key is made again.
+        /// </summary>
+        static RSA HostKey()
+        {
+            while (true)
+            {
+                RSA key = new RSACryptoServiceProvider(2048);
+                RSAParameters p = key.ExportParameters(true);
+                if (p.D[0] != 0 && p.P[0] != 0 && p.Q[0] != 0 && p.DP[0] != 0 && p.DQ[0] != 0 && p.InverseQ[0] != 0)
+                    return key;
+            }
         }
 
         MonoX509.X509CertificateBuilder Builder(string subject, RSA key, int years)
