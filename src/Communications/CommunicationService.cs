@@ -55,6 +55,9 @@ namespace LORROLIO.Communications
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = method;
             request.Timeout = timeout;
+            // Under Mono, a cancel that aborts the thread during a request leaves its connection group
+            // stuck, and later requests to that server wait there until they time out: each request takes its own group.
+            request.ConnectionGroupName = Guid.NewGuid().ToString();
             request.ContentType = contentType;
             request.Accept = contentType;
 

@@ -131,6 +131,22 @@ namespace LORROLIO.Tests
         }
 
         [Fact]
+        public void RequestsStillGoThroughAfterCancelsThatAbortedThemMidway()
+        {
+            string url = CommunicationService.PROTOCOL + CommunicationService.SERVER_NAME + "/subscription/myfeeds/news";
+            LORROLIO.Services.AsyncAction action = new LORROLIO.Services.AsyncAction(
+                a => new CommunicationService().GETRequest(url, ServerFixture.User, ServerFixture.Password, null));
+            Random random = new Random(1);
+            for (int i = 0; i < 40; i++)
+            {
+                action.start();
+                System.Threading.Thread.Sleep(random.Next(20));
+                action.cancel();
+            }
+            Assert.Equal(System.Net.HttpStatusCode.OK, new CommunicationService().GETRequest(url, ServerFixture.User, ServerFixture.Password, null, 3000));
+        }
+
+        [Fact]
         public void ARequestGivesUpAfterItsTimeout()
         {
             System.Net.Sockets.TcpListener silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
