@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -215,7 +216,9 @@ namespace LORROLIO.Tests
         {
             TwitterShare share = new TwitterShare(NewEntry(new string('x', 200), ""));
             Events events = new Events(share);
-            Assert.Equal(new string('x', 136) + "... ", share.GetMessage());
+            // The stand-in answers the shortening only once its lock is let go, so the link cannot come before this message is read.
+            lock (typeof(SharingServices).GetField("m_lock", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_sharing))
+                Assert.Equal(new string('x', 136) + "... ", share.GetMessage());
 
             Assert.Equal("shortReference", events.Next());
             Assert.Matches("^x{116}\\.\\.\\. http://bit\\.ly/\\w{6}$", share.GetMessage());
